@@ -81,7 +81,7 @@ public class BallLineTracker : MonoBehaviour
                 GameBall gameBall = entity.GetComponent<GameBall>();
                 if (gameBall.IsInteractable())
                 {
-                    gameBall.OnInputClick();
+                    gameBall.OnInputClick(Reg.Instance.CurrentBallsInLine.Count + 1);
                     _currentHoveringGameInstanceID = entity.GetInstanceID();
                     UpdateBallCountText();
                     // A line started on a Magic ball has no colour yet. It takes the colour of the

@@ -109,8 +109,8 @@ public class GameBall : MonoBehaviour
 
     public void SetBallType(int ballType)
     {
-        var character = DatabaseManager.Instance.GetAllCharacters().FirstOrDefault(q => q.BallTypeID == ballType);
-        // Throws if no character has this BallTypeID, since FirstOrDefault then yields null.
+        var character = DatabaseManager.Instance.GetAllCharacters(false, true).FirstOrDefault(q => q.BallTypeID == ballType);
+        // Includes the special types, as BallSpawner does, so magic, bomb and egg balls resolve.
         SetBallType(ballType, character.BallSpriteIndex);
     }
 

@@ -1,18 +1,12 @@
 using Edelweiss.Coroutine;
-using WelviVex.Coroutines;
-using WelviVex.Generics;
-using WelviVex.Unity;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using DarkTonic.MasterAudio;
-using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.Advertisements;
 using DG.Tweening;
-using WelviVex.Databases;
 using System;
 using TMPro;
 

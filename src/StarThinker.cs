@@ -2,8 +2,6 @@ using System.Linq;
 using DarkTonic.MasterAudio;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// A falling star that explodes with its large radius when tapped, or with the fixed 0.32 radius
