@@ -38,26 +38,8 @@ public class GameManager : MonoBehaviour
     public int NumberOfBallTypesInRound = 5;
 
     [Header("Pool Sizes")]
-    public int PoolSize_GameBall = 80;
-    public int PoolSize_BallBombAimingOverlay = 2;
-    public int PoolSize_Effect_Ability_BiteAttack = 2;
-    public int PoolSize_Effect_Ability_Cupcake = 5;
-    public int PoolSize_Effect_Ability_Eggfall = 5;
-    public int PoolSize_Effect_Ability_MagicBall = 2;
-    public int PoolSize_Effect_Ability_NinjaAttack = 2;
-    public int PoolSize_Effect_Ability_Starfall = 5;
-    public int PoolSize_Effect_Ball_Destroyed = 20;
-    public int PoolSize_Effect_Ball_Destroyed_Background = 5;
-    public int PoolSize_Effect_CharacterAbility_HattyCatty = 2;
-    public int PoolSize_Effect_CharacterAbility_HorizontalBeamShot = 2;
-    public int PoolSize_Effect_CharacterAbility_ScrappyCat = 2;
-    public int PoolSize_Effect_Egg_Hit = 5;
-    public int PoolSize_Effect_Pickup_Generic = 5;
-    public int PoolSize_Effect_Points_Trail = 10;
-    public int PoolSize_TextBallExplodeCount = 5;
-    public int PoolSize_TextBallPoints = 5;
-    public int PoolSize_TextExtraTime = 5;
-    public int PoolSize_TextLevelup = 5;
+    public int GameBallPoolSize = 80;
+    public int OtherPoolSize = 5;
 
     #endregion
 
@@ -122,32 +104,9 @@ public class GameManager : MonoBehaviour
         }
 
         // object pools
-        Dictionary<Pooling, int> poolSizes = new Dictionary<Pooling, int>
-        {
-            { Pooling.GameBall, PoolSize_GameBall },
-            { Pooling.BallBombAimingOverlay, PoolSize_BallBombAimingOverlay },
-            { Pooling.Effect_Ability_BiteAttack, PoolSize_Effect_Ability_BiteAttack },
-            { Pooling.Effect_Ability_Cupcake, PoolSize_Effect_Ability_Cupcake },
-            { Pooling.Effect_Ability_Eggfall, PoolSize_Effect_Ability_Eggfall },
-            { Pooling.Effect_Ability_MagicBall, PoolSize_Effect_Ability_MagicBall },
-            { Pooling.Effect_Ability_NinjaAttack, PoolSize_Effect_Ability_NinjaAttack },
-            { Pooling.Effect_Ability_Starfall, PoolSize_Effect_Ability_Starfall },
-            { Pooling.Effect_Ball_Destroyed, PoolSize_Effect_Ball_Destroyed },
-            { Pooling.Effect_Ball_Destroyed_Background, PoolSize_Effect_Ball_Destroyed_Background },
-            { Pooling.Effect_CharacterAbility_HattyCatty, PoolSize_Effect_CharacterAbility_HattyCatty },
-            { Pooling.Effect_CharacterAbility_HorizontalBeamShot, PoolSize_Effect_CharacterAbility_HorizontalBeamShot },
-            { Pooling.Effect_CharacterAbility_ScrappyCat, PoolSize_Effect_CharacterAbility_ScrappyCat },
-            { Pooling.Effect_Egg_Hit, PoolSize_Effect_Egg_Hit },
-            { Pooling.Effect_Pickup_Generic, PoolSize_Effect_Pickup_Generic },
-            { Pooling.Effect_Points_Trail, PoolSize_Effect_Points_Trail },
-            { Pooling.TextBallExplodeCount, PoolSize_TextBallExplodeCount },
-            { Pooling.TextBallPoints, PoolSize_TextBallPoints },
-            { Pooling.TextExtraTime, PoolSize_TextExtraTime },
-            { Pooling.TextLevelup, PoolSize_TextLevelup }
-        };
         foreach (Pooling pool in Enum.GetValues(typeof(Pooling)))
         {
-            ObjectPooler.Instance.AddNewGroupToPool(pool.ToString(), poolSizes[pool]);
+            ObjectPooler.Instance.AddNewGroupToPool(pool.ToString(), pool == Pooling.GameBall ? GameBallPoolSize : OtherPoolSize);
         }
 
         // A disabled TutorialManager still has its Instance, but its Start never runs.
