@@ -77,10 +77,10 @@ internal class ConsoleActions : MonoBehaviour
 
     public void UnlockAllCharacters()
     {
-        // Clearing first drops every stored experience value, so all re-added characters start
-        // again at zero.
-        Reg.Instance.CharacterProgression.Clear();
         List<Model_Character> charsToChooseFrom = DatabaseManager.Instance.GetAllCharacters(true, false);
+        // Reading the characters reloads the saved progression, so every entry but the starting
+        // character's is dropped after it and the re-added characters start again at zero.
+        Reg.Instance.CharacterProgression.RemoveAll(q => q.CharacterGUID != new Guid("87cc0517-8227-4e3c-8b98-77d6fb105d0d"));
 
         int unlockOrder = 1;
         // The starting character's key is left out of the list, so the entries written here are

@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +21,8 @@ public sealed class Game : IDisposable
     {
         _seed = seed;
         _debug = debug;
+        // Each test is a new run of the game: the banner that Reg keeps for the whole process goes.
+        typeof(Reg).GetField("_adBanner", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Host = new GameHost(DataDir, seed, debug, Output);
     }
 
