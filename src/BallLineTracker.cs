@@ -73,6 +73,8 @@ public class BallLineTracker : MonoBehaviour
         if (Input.GetMouseButtonDown(0) || (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began))
         {
             _mouseDown = true;
+            // A bomb tap leaves no line to release, so each press starts without a colour.
+            _currentLineColourType = -1;
             var entity = UnityHelper.FindEntityRayCastNonAlloc(
                 MainCamera.ScreenToWorldPoint(Input.mousePosition), Vector2.zero, 100,
                 Constants.Layer.Default.ToString(), Constants.Tags.GameBall.ToString());

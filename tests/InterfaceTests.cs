@@ -27,14 +27,13 @@ public class InterfaceTests
     /// <summary>
     /// Drags a finger through three touching balls of one colour and lets go. The balls are placed
     /// below the crowded spawn point through the game's own API (as the tutorial places its balls),
-    /// so no other ball lies between them; the third may be another type (a magic ball).
+    /// so no other ball lies between them.
     /// </summary>
-    static void DrawLine(Game game, int ballType, int lastBallType = -1)
+    static void DrawLine(Game game, int ballType)
     {
         for (int i = 0; i < 3; i++)
         {
-            int type = i == 2 && lastBallType >= 0 ? lastBallType : ballType;
-            GameManager.Instance.CreateGameBallObject(new Vector2(-2.4f + 0.6f * i, -1.8f), type, type).SetActive(true);
+            GameManager.Instance.CreateGameBallObject(new Vector2(-2.4f + 0.6f * i, -1.8f), ballType, ballType).SetActive(true);
             Reg.Instance.NumberOfBalls++;
         }
         game.Run("wait 0.1", "down -2.4 -1.8", "move -1.8 -1.8", "move -1.2 -1.8", "up");
@@ -54,6 +53,7 @@ public class InterfaceTests
     public void OptionsPauseTheRoundMuteAndSaveAndGuardTheResetsBehindTheConfirmationWindow()
     {
         using (var game = new Game())
+        try
         {
             ToRound(game);
             Transform rays = Named("Effect_RotatingRays").transform;
@@ -106,6 +106,11 @@ public class InterfaceTests
             Assert.False(Reg.Instance.MusicEnabled);
             Assert.True(Reg.Instance.Tutorial_Enabled);
             Assert.Single(Reg.Instance.CharacterProgression);
+        }
+        finally
+        {
+            // The stand-in's mute flags outlive the engine reset between tests.
+            MasterAudio.MixerMuted = MasterAudio.PlaylistsMuted = false;
         }
     }
 
@@ -254,12 +259,14 @@ public class InterfaceTests
             Assert.False(settings.FontMaterial.IsKeywordEnabled("UNDERLAY_ON"));
 
             // A line's short effects (points background, ball bursts) switch themselves off.
+            Func<GameObject, bool> shortEffect = o => o.activeInHierarchy
+                && (o.GetComponent<DisableAfterTime>() != null || o.GetComponent<DisableParticleOnComplete>() != null);
             DrawLine(game, Reg.Instance.CurrentCharacter.BallTypeID);
             game.Run("wait 0.5");
-            Assert.True(Shown("Effect_Ball_Destroyed_Background(Clone)") || Shown("Effect_Ball_Destroyed_Background"));
+            Assert.Contains(EngineHost.SceneObjects, o => shortEffect(o) && o.GetComponent<DisableAfterTime>() != null);
+            Assert.Contains(EngineHost.SceneObjects, o => shortEffect(o) && o.GetComponent<DisableParticleOnComplete>() != null);
             game.Run("wait 3");
-            Assert.DoesNotContain(EngineHost.SceneObjects, o => o.activeInHierarchy
-                && (o.GetComponent<DisableAfterTime>() != null || o.GetComponent<DisableParticleOnComplete>() != null));
+            Assert.DoesNotContain(EngineHost.SceneObjects, o => shortEffect(o));
 
             // The experience panel (shown here as the round's end would) closes by its button.
             InterfaceManager.Instance.CharacterExperiencePanel.gameObject.SetActive(true);

@@ -1,26 +1,32 @@
+// Jobs 3 to 8 and 11: the round's start, finger lines, bombs, combo, clock, overtime and the bump
+// button; then the rules they rest on: line colours, bomb chains, combo and overtime ends.
 using System;
 using System.Collections.Generic;
-using System.IO;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class RoundTests
 {
+    /// <summary>From the start through the menu and the map into a normal round (its scene just loaded).</summary>
     static void EnterRound(Game game)
     {
         game.Run("wait 4");
+        // Stands for a finished tutorial.
         Reg.Instance.Tutorial_Enabled = false;
         Reg.Instance.Save();
         game.Run("click MainMenuManager.ButtonLoadGameScene", "wait 2", "click CharacterMapManager.ButtonLoadGameScene");
         for (int i = 0; i < 50 && !game.Text.Contains("scene GameScene"); i++) game.Run("wait 0.1");
     }
 
+    /// <summary>The playable balls on the board.</summary>
     static List<GameBall> Balls()
     {
         return GameObject.FindGameObjectsWithTag("GameBall").Select(o => o.GetComponent<GameBall>()).Where(b => b.IsInteractable()).ToList();
     }
 
+    /// <summary>A point where the finger picks this ball (the first made of the balls under it), if any.</summary>
     static Vector2? PointOn(GameBall b)
     {
         foreach (var off in new[] { Vector2.zero, new Vector2(0.2f, 0), new Vector2(-0.2f, 0), new Vector2(0, 0.2f), new Vector2(0, -0.2f),
@@ -32,15 +38,17 @@ public class RoundTests
         return null;
     }
 
+    /// <summary>Whether no other ball lies between the two, so the line tracker links them.</summary>
     static bool Links(GameBall from, GameBall to)
     {
-        var col = from.GetComponent<CircleCollider2D>();
-        col.enabled = false;
-        var hit = Physics2D.Linecast(from.transform.position, to.transform.position, 1);
-        col.enabled = true;
-        return hit.collider != null && hit.collider.gameObject == to.gameObject;
+        Vector2 a = from.transform.position, d = (Vector2)to.transform.position - a;
+        var hits = new RaycastHit2D[100];
+        int n = Physics2D.RaycastNonAlloc(a, d, hits, d.magnitude, 1);
+        var first = hits.Take(n).FirstOrDefault(h => h.collider.gameObject != from.gameObject);
+        return first.collider != null && first.collider.gameObject == to.gameObject;
     }
 
+    /// <summary>A line of that many balls the finger can draw: a first ball, then each next one it links.</summary>
     static List<GameBall> FindLine(int length, Func<GameBall, bool> first, Func<List<GameBall>, GameBall, bool> next)
     {
         var balls = Balls();
@@ -67,7 +75,7 @@ public class RoundTests
 
     static string At(Vector2 p)
     {
-        return p.x.ToString("R", System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
+        return p.x.ToString("R", CultureInfo.InvariantCulture) + " " + p.y.ToString("R", CultureInfo.InvariantCulture);
     }
 
     /// <summary>Finger down on the first ball, over each next one, and (with release) up.</summary>
@@ -78,9 +86,45 @@ public class RoundTests
         if (release) game.Run("up");
     }
 
+    /// <summary>The bomb's aiming overlay on screen.</summary>
     static GameObject Overlay()
     {
         return EngineHost.SceneObjects.Single(o => o.activeInHierarchy && o.GetComponent<BombAimingOverlay>() != null);
+    }
+
+    /// <summary>A line of one colour.</summary>
+    static List<GameBall> LineOf(int length)
+    {
+        return FindLine(length, b => true, (l, b) => b.GetBallType() == l[0].GetBallType());
+    }
+
+    /// <summary>Runs frames until the condition holds (or the seconds run out).</summary>
+    static void WaitFor(Game game, Func<bool> condition, float seconds)
+    {
+        for (int i = 0; i < seconds * 60 && !condition(); i++) game.Run("wait 0.0167");
+    }
+
+    /// <summary>Places balls of these types (-1 magic) in a row under the board, inside the spawner's area.</summary>
+    static List<GameBall> PlaceRow(Game game, float y, params int[] types)
+    {
+        var row = new List<GameBall>();
+        for (int i = 0; i < types.Length; i++)
+        {
+            var position = new Vector2(-1.2f + 0.8f * i, y);
+            if (types[i] < 0)
+            {
+                GameManager.Instance.CreateMagicBall(position);
+                row.Add(GameObject.FindGameObjectsWithTag("GameBall").Select(o => o.GetComponent<GameBall>()).Single(b => b.GetBallType() == 16 && (Vector2)b.transform.position == position));
+            }
+            else
+            {
+                GameObject ball = GameManager.Instance.CreateGameBallObject(position, types[i], types[i]);
+                ball.SetActive(true);
+                row.Add(ball.GetComponent<GameBall>());
+            }
+        }
+        game.Run("wait 0.1");
+        return row;
     }
 
     [Fact]
@@ -140,7 +184,7 @@ public class RoundTests
         {
             EnterRound(game);
             game.Run("wait 4");
-            var pair = FindLine(2, b => true, (l, b) => b.GetBallType() == l[0].GetBallType());
+            var pair = LineOf(2);
             Drag(game, pair, release: false);
             Assert.Equal(pair, Reg.Instance.CurrentBallsInLine);
             game.Run("up");
@@ -150,7 +194,7 @@ public class RoundTests
             game.Run("wait 1");
             Assert.Equal(0, Reg.Instance.CurrentScore);
 
-            var line = FindLine(3, b => true, (l, b) => b.GetBallType() == l[0].GetBallType());
+            var line = LineOf(3);
             Drag(game, line, release: false);
             Assert.Equal(line, Reg.Instance.CurrentBallsInLine);
             game.Run("up", "wait 0.2");
@@ -189,9 +233,9 @@ public class RoundTests
             Assert.Equal(46 - 1 - inReach.Count, Reg.Instance.NumberOfBalls);
             game.Run("wait 0.05");
             Assert.Equal((1 + inReach.Count) * 100, Reg.Instance.CurrentScore);
-            File.WriteAllText("/tmp/rt/out.txt", inReach.Count + " " + outside.Count);
         }
     }
+
     [Fact]
     public void ComboStartsGrowsCountsDownWarnsAndEndsInTheResultPanel()
     {
@@ -200,13 +244,13 @@ public class RoundTests
             EnterRound(game);
             game.Run("wait 4");
             var ui = InterfaceManager.Instance;
-            Drag(game, FindLine(3, b => true, (l, b) => b.GetBallType() == l[0].GetBallType()));
+            Drag(game, LineOf(3));
             game.Run("wait 0.1");
             Assert.Equal(1, Reg.Instance.CurrentComboCounter);
             Assert.True(ui.CurrentComboPanel.gameObject.activeInHierarchy);
             Assert.Equal("x1", ui.CurrentComboNumberText.text);
             game.Run("wait 1");
-            Drag(game, FindLine(3, b => true, (l, b) => b.GetBallType() == l[0].GetBallType()));
+            Drag(game, LineOf(3));
             game.Run("wait 0.1");
             Assert.Equal("x2", ui.CurrentComboNumberText.text);
             Assert.Equal(300 + 600, Reg.Instance.CurrentScore);
@@ -224,12 +268,6 @@ public class RoundTests
             game.Run("wait 2.5");
             Assert.False(ui.ComboResultPanel.gameObject.activeInHierarchy);
         }
-    }
-
-    /// <summary>Runs frames until the condition holds (or the seconds run out).</summary>
-    static void WaitFor(Game game, Func<bool> condition, float seconds)
-    {
-        for (int i = 0; i < seconds * 60 && !condition(); i++) game.Run("wait 0.0167");
     }
 
     [Fact]
@@ -263,11 +301,6 @@ public class RoundTests
         }
     }
 
-    static List<GameBall> LineOf(int length)
-    {
-        return FindLine(length, b => true, (l, b) => b.GetBallType() == l[0].GetBallType());
-    }
-
     [Fact]
     public void OvertimeGivesThirtySecondsAndEndsWhenTheComboEnds()
     {
@@ -277,7 +310,7 @@ public class RoundTests
             var ui = InterfaceManager.Instance;
             WaitFor(game, () => Reg.Instance.CurrentTime <= 2, 70);
             Drag(game, LineOf(3));
-            WaitFor(game, () => Reg.Instance.CurrentTime <= 0 || Reg.Instance.GameInOvertime, 3);
+            WaitFor(game, () => Reg.Instance.GameInOvertime, 3);
             game.Run("wait 0.1");
             Assert.True(Reg.Instance.GameInOvertime);
             Assert.True(Reg.Instance.GameRunning);
@@ -374,29 +407,6 @@ public class RoundTests
         }
     }
 
-    /// <summary>Places balls of these types (-1 magic) in a row under the board, inside the spawner's area.</summary>
-    static List<GameBall> PlaceRow(Game game, float y, params int[] types)
-    {
-        var row = new List<GameBall>();
-        for (int i = 0; i < types.Length; i++)
-        {
-            var position = new Vector2(-1.2f + 0.8f * i, y);
-            if (types[i] < 0)
-            {
-                GameManager.Instance.CreateMagicBall(position);
-                row.Add(GameObject.FindGameObjectsWithTag("GameBall").Select(o => o.GetComponent<GameBall>()).Single(b => b.GetBallType() == 16 && (Vector2)b.transform.position == position));
-            }
-            else
-            {
-                GameObject ball = GameManager.Instance.CreateGameBallObject(position, types[i], types[i]);
-                ball.SetActive(true);
-                row.Add(ball.GetComponent<GameBall>());
-            }
-        }
-        game.Run("wait 0.1");
-        return row;
-    }
-
     [Fact]
     public void LineColourRulesMagicJoinsAnyStartsUncolouredAndABombLineTakesNoMore()
     {
@@ -436,6 +446,7 @@ public class RoundTests
             int b = Reg.Instance.UniqueBallTypesInLevel[1];
             var bomb = PlaceRow(game, -2.2f, 17);
             var line = PlaceRow(game, -0.4f, -1, b, b);
+            // The bomb's line colour must not outlive its tap (fails until BallLineTracker resets it).
             game.Run("down " + At(PointOn(bomb[0]).Value), "move 0 -2.7", "up", "wait 1");
             Drag(game, line, release: false);
             Assert.Equal(line, Reg.Instance.CurrentBallsInLine);
@@ -470,7 +481,6 @@ public class RoundTests
             game.Run("wait 0.2");
             // Each bomb scores its own count; the second one's comes on the combo it grew.
             Assert.Equal((1 + inFirst.Count) * 100 + (1 + inSecond.Count) * 200, Reg.Instance.CurrentScore);
-            File.WriteAllText("/tmp/rt/out.txt", inFirst.Count + " " + inSecond.Count);
         }
     }
 
@@ -517,24 +527,6 @@ public class RoundTests
             Assert.False(Reg.Instance.GameRunning);
             Assert.True(ui.GameOverPanel.gameObject.activeInHierarchy);
             Assert.DoesNotContain("sound ui_ovetime_started", game.Lines);
-            game.Run("up");
-        }
-    }
-
-    [Fact]
-    public void Explore()
-    {
-        using (var game = new Game(seed: 1))
-        {
-            EnterRound(game);
-            game.Run("wait 4");
-            int a = Reg.Instance.UniqueBallTypesInLevel[0], b = Reg.Instance.UniqueBallTypesInLevel[1];
-            var bomb = PlaceRow(game, -2.2f, 17);
-            var takesNext = PlaceRow(game, -0.4f, -1, b, b);
-            game.Run("down " + At(PointOn(bomb[0]).Value), "move 0 -2.7", "up", "wait 1");
-            File.WriteAllText("/tmp/rt/out.txt", string.Join("\n", takesNext.Select(x => x.GetBallType() + " " + x.transform.position + " " + x.gameObject.activeSelf + " " + x.IsInteractable() + " " + PointOn(x))));
-            Drag(game, takesNext, release: false);
-            File.AppendAllText("/tmp/rt/out.txt", "bomb alive " + bomb[0].gameObject.activeSelf + " line " + Reg.Instance.CurrentBallsInLine.Count + "\n" + game.Text);
         }
     }
 }
