@@ -35,6 +35,8 @@ public class Panel_ConfirmationWindow : MonoBehaviour {
     }
 
     public void OnCancelButtonClick() {
+        // A cancelled action must not run on the next confirm.
+        this.OnConfirmClickEvent = null;
         this.BlackMaskOverlay.gameObject.SetActive(false);
         this.gameObject.SetActive(false);     
     }

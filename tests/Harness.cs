@@ -21,8 +21,11 @@ public sealed class Game : IDisposable
     {
         _seed = seed;
         _debug = debug;
-        // Each test is a new run of the game: the banner that Reg keeps for the whole process goes.
+        // Each test is a new run of the game: the banner that Reg keeps and the audio mute flags,
+        // both kept for the whole process, start anew.
         typeof(Reg).GetField("_adBanner", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        DarkTonic.MasterAudio.MasterAudio.MixerMuted = false;
+        DarkTonic.MasterAudio.MasterAudio.PlaylistsMuted = false;
         Host = new GameHost(DataDir, seed, debug, Output);
     }
 

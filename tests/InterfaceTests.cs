@@ -53,7 +53,6 @@ public class InterfaceTests
     public void OptionsPauseTheRoundMuteAndSaveAndGuardTheResetsBehindTheConfirmationWindow()
     {
         using (var game = new Game())
-        try
         {
             ToRound(game);
             Transform rays = Named("Effect_RotatingRays").transform;
@@ -107,11 +106,6 @@ public class InterfaceTests
             Assert.True(Reg.Instance.Tutorial_Enabled);
             Assert.Single(Reg.Instance.CharacterProgression);
         }
-        finally
-        {
-            // The stand-in's mute flags outlive the engine reset between tests.
-            MasterAudio.MixerMuted = MasterAudio.PlaylistsMuted = false;
-        }
     }
 
     [Fact]
@@ -122,6 +116,8 @@ public class InterfaceTests
             ToRound(game);
             Reg.Instance.UnlockCharacter(new Reg.CharacterProgress { CharacterGUID = new TableData_Characters().LocalData[1].CharacterSaveFileKey, UnlockOrder = 1 });
             Reg.Instance.Save();
+            // Fails until a cancelled action is dropped: Panel_Options adds each action to
+            // OnConfirmClickEvent with += and cancelling never removes it.
             game.Run("click Panel_Options.ShowOptionsPanel", "click Panel_Options.Button_ResetData", "click Panel_ConfirmationWindow.OnCancelButtonClick");
             Assert.False(Shown("Panel_ConfirmationWindow"));
             game.Run("click Panel_Options.Button_BackToMap", "click Panel_ConfirmationWindow.OnConfirmButtonClick", "wait 1");
@@ -284,6 +280,8 @@ public class InterfaceTests
             // The plug-ins call these by message on objects of a running game.
             var share = new GameObject("AN_PlusShareListener").AddComponent<AN_PlusShareListener>();
             AN_PlusShareResult shared = null;
+            // A result before any callback is attached goes nowhere, without error.
+            SendMessage(share, "OnPlusShareCallback", "false");
             share.AttachBuilderCallback(r => shared = r);
             SendMessage(share, "OnPlusShareCallback", "true");
             Assert.True(shared.IsSucceeded);

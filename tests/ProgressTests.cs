@@ -218,7 +218,7 @@ public class ProgressTests
             Assert.True(DatabaseManager.Instance.GetAllCharacters().All(c => c.IsUnlocked));
             game.Run("key R");
             Assert.Single(Reg.Instance.CharacterProgression);
-            Assert.Single(DatabaseManager.Instance.GetAllCharacters().Where(c => c.IsUnlocked));
+            Assert.Single(DatabaseManager.Instance.GetAllCharacters(), c => c.IsUnlocked);
 
             // The console's actions on the map.
             game.Run("click InterfaceManager.ButtonSceneLoadMap", "wait 3");
