@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The rarity tiers. TypeID 0 is never rolled: the game-over roll returns 0 when no better tier
+/// The rarity tiers. TypeID 0 has no chance of its own: the game-over roll returns 0 when no better tier
 /// comes up, so it must exist and hold characters. Each new instance builds a fresh list.
 /// </summary>
 public class TableData_Rarities

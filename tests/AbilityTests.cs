@@ -11,26 +11,22 @@ using Xunit;
 public class AbilityTests
 {
     /// <summary>
-    /// Starts a normal round (tutorial off) with the character of that ball type at that level,
-    /// set through the save as a player reaching it would, and waits for Ready/Go to end.
+    /// Starts a normal round with the character of that ball type at that level, set through the
+    /// save as a player reaching it would.
     /// </summary>
     static void ToRound(Game game, int ballTypeId, int level = 1)
     {
-        game.Run("wait 4");
-        Model_Character c = new TableData_Characters().LocalData.First(q => q.BallTypeID == ballTypeId);
-        Reg.Instance.Tutorial_Enabled = false;
-        Reg.CharacterProgress progress = Reg.Instance.CharacterProgression.FirstOrDefault(p => p.CharacterGUID == c.CharacterSaveFileKey);
-        if (progress == null)
+        game.ToRound(() =>
         {
-            progress = new Reg.CharacterProgress { CharacterGUID = c.CharacterSaveFileKey, UnlockOrder = 1 };
-            Reg.Instance.UnlockCharacter(progress);
-        }
-        progress.ExperienceGained = level > 1 ? new CharacterMath().GetExperiencePointsFromLevel(level - 1) : 0;
-        Reg.Instance.CurrentCharacterID = c.CharacterSaveFileKey;
-        Reg.Instance.Save();
-        game.Run("click MainMenuManager.ButtonLoadGameScene", "wait 2", "click CharacterMapManager.ButtonLoadGameScene", "wait 4");
-        for (int i = 0; i < 20 && (!Reg.Instance.GameRunning || Reg.Instance.GameCutscene); i++) game.Run("wait 0.5");
-        Assert.True(Reg.Instance.GameRunning && !Reg.Instance.GameCutscene, "the round did not start");
+            Guid key = Game.Key(ballTypeId);
+            if (!Reg.Instance.CharacterProgression.Any(p => p.CharacterGUID == key))
+            {
+                Game.Unlock(ballTypeId, 1);
+            }
+            Reg.Instance.CharacterProgression.First(p => p.CharacterGUID == key).ExperienceGained =
+                level > 1 ? new CharacterMath().GetExperiencePointsFromLevel(level - 1) : 0;
+            Reg.Instance.CurrentCharacterID = key;
+        });
     }
 
     /// <summary>

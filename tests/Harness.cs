@@ -47,6 +47,45 @@ public sealed class Game : IDisposable
         }
     }
 
+    /// <summary>
+    /// From the logo to the main menu with the tutorial switched off through the save, as
+    /// finishing it would; the setup runs there and is saved with the rest.
+    /// </summary>
+    void ToMenu(Action setup)
+    {
+        Run("wait 4");
+        Reg.Instance.Tutorial_Enabled = false;
+        if (setup != null) setup();
+        Reg.Instance.Save();
+    }
+
+    /// <summary>On to the map, whose opening transition ends (and shows the banner) about 3 s after the click.</summary>
+    public void ToMap(Action setup = null)
+    {
+        ToMenu(setup);
+        Run("click MainMenuManager.ButtonLoadGameScene", "wait 3");
+    }
+
+    /// <summary>On through the map into a normal round, waiting for Ready/Go to end.</summary>
+    public void ToRound(Action setup = null)
+    {
+        ToMenu(setup);
+        Run("click MainMenuManager.ButtonLoadGameScene", "wait 2", "click CharacterMapManager.ButtonLoadGameScene", "wait 4");
+        for (int i = 0; i < 20 && (!Reg.Instance.GameRunning || Reg.Instance.GameCutscene); i++) Run("wait 0.5");
+        Assert.True(Reg.Instance.GameRunning && !Reg.Instance.GameCutscene, "the round did not start");
+    }
+
+    /// <summary>The save key of the character with that ball type.</summary>
+    public static Guid Key(int ballTypeId)
+    {
+        return new TableData_Characters().LocalData.First(c => c.BallTypeID == ballTypeId).CharacterSaveFileKey;
+    }
+
+    public static void Unlock(int ballTypeId, int order, int experience = 0, bool viewed = false)
+    {
+        Reg.Instance.UnlockCharacter(new Reg.CharacterProgress { CharacterGUID = Key(ballTypeId), UnlockOrder = order, ExperienceGained = experience, ViewedOnce = viewed });
+    }
+
     public void Dispose()
     {
         int thrown = EngineHost.ExceptionCount;

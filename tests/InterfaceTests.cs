@@ -11,20 +11,6 @@ using Xunit;
 public class InterfaceTests
 {
     /// <summary>
-    /// A normal round with the starter character: the tutorial is switched off through the save,
-    /// as finishing it would, and the test waits for Ready/Go to end.
-    /// </summary>
-    static void ToRound(Game game)
-    {
-        game.Run("wait 4");
-        Reg.Instance.Tutorial_Enabled = false;
-        Reg.Instance.Save();
-        game.Run("click MainMenuManager.ButtonLoadGameScene", "wait 2", "click CharacterMapManager.ButtonLoadGameScene", "wait 4");
-        for (int i = 0; i < 20 && (!Reg.Instance.GameRunning || Reg.Instance.GameCutscene); i++) game.Run("wait 0.5");
-        Assert.True(Reg.Instance.GameRunning && !Reg.Instance.GameCutscene, "the round did not start");
-    }
-
-    /// <summary>
     /// Drags a finger through three touching balls of one colour and lets go. The balls are placed
     /// below the crowded spawn point through the game's own API (as the tutorial places its balls),
     /// so no other ball lies between them.
@@ -54,7 +40,7 @@ public class InterfaceTests
     {
         using (var game = new Game())
         {
-            ToRound(game);
+            game.ToRound();
             Transform rays = Named("Effect_RotatingRays").transform;
             game.Run("click Panel_Options.ShowOptionsPanel");
             Assert.True(Shown("OptionsPanel"));
@@ -113,7 +99,7 @@ public class InterfaceTests
     {
         using (var game = new Game())
         {
-            ToRound(game);
+            game.ToRound();
             Reg.Instance.UnlockCharacter(new Reg.CharacterProgress { CharacterGUID = new TableData_Characters().LocalData[1].CharacterSaveFileKey, UnlockOrder = 1 });
             Reg.Instance.Save();
             // Fails until a cancelled action is dropped: Panel_Options adds each action to
@@ -131,7 +117,7 @@ public class InterfaceTests
     {
         using (var game = new Game())
         {
-            ToRound(game);
+            game.ToRound();
             game.Run("key Escape");
             Assert.True(Shown("OptionsPanel"));
             Assert.False(Reg.Instance.GameRunning);
@@ -230,7 +216,7 @@ public class InterfaceTests
             game.Run("wait 4");
             Assert.Equal("v" + Application.version, Named("CurrentVersionNumber").GetComponent<TMPro.TextMeshProUGUI>().text);
 
-            ToRound(game);
+            game.ToRound();
             // Hidden at start; the FPS label only with its flag.
             Assert.False(Named("DisableOnStart").activeSelf);
             Assert.Null(GUILayout.LastLabel);

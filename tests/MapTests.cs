@@ -9,30 +9,6 @@ using Xunit;
 
 public class MapTests
 {
-    static Guid Key(int id)
-    {
-        return new TableData_Characters().LocalData.First(c => c.BallTypeID == id).CharacterSaveFileKey;
-    }
-
-    static void Unlock(int id, int order, int experience = 0, bool viewed = false)
-    {
-        Reg.Instance.UnlockCharacter(new Reg.CharacterProgress { CharacterGUID = Key(id), UnlockOrder = order, ExperienceGained = experience, ViewedOnce = viewed });
-    }
-
-    /// <summary>
-    /// From the logo to the map. The setup runs on the main menu and is saved with the rest.
-    /// </summary>
-    static void ToMap(Game game, Action setup = null)
-    {
-        game.Run("wait 4");
-        // Stands for a finished tutorial.
-        Reg.Instance.Tutorial_Enabled = false;
-        if (setup != null) setup();
-        Reg.Instance.Save();
-        // The map's opening transition ends (and shows the banner) about 3 s after the click.
-        game.Run("click MainMenuManager.ButtonLoadGameScene", "wait 3");
-    }
-
     static Button_ShowCharacterInfo Icon(int order)
     {
         return EngineHost.SceneObjects.Select(o => o.GetComponent<Button_ShowCharacterInfo>()).First(b => b != null && b.ButtonOrderID == order);
@@ -97,7 +73,7 @@ public class MapTests
         }
         using (var game = new Game(debug: true))
         {
-            ToMap(game);
+            game.ToMap();
             Assert.Equal("scene CharacterMapScene", LastScene(game));
             Assert.DoesNotContain("ad banner", game.Lines);
         }
@@ -109,7 +85,7 @@ public class MapTests
         using (var game = new Game())
         {
             // Frog Cat unlocked second with 400 experience (level 3, 18% on to level 4) and chosen.
-            ToMap(game, () => { Unlock(4, 1, 400); Reg.Instance.CurrentCharacterID = Key(4); });
+            game.ToMap(() => { Game.Unlock(4, 1, 400); Reg.Instance.CurrentCharacterID = Game.Key(4); });
 
             Assert.Equal(new[] { 0, 1 }, ActiveIcons());
             Assert.Equal("CharacterMapTilemap_0", IconSprite(0));
@@ -138,11 +114,11 @@ public class MapTests
         using (var game = new Game())
         {
             // Saved out of order and with a gap: Monday Cat third (order 3), Cupcake Cat (viewed) second.
-            ToMap(game, () =>
+            game.ToMap(() =>
             {
-                Unlock(9, 3);
-                Unlock(2, 1, 0, true);
-                Reg.Instance.CurrentCharacterID = Key(9);
+                Game.Unlock(9, 3);
+                Game.Unlock(2, 1, 0, true);
+                Reg.Instance.CurrentCharacterID = Game.Key(9);
             });
 
             Assert.Equal(new[] { 0, 1, 3 }, ActiveIcons());
@@ -164,7 +140,7 @@ public class MapTests
     {
         using (var game = new Game())
         {
-            ToMap(game, () => { Unlock(5, 1); Reg.Instance.CurrentCharacterID = Key(5); });
+            game.ToMap(() => { Game.Unlock(5, 1); Reg.Instance.CurrentCharacterID = Game.Key(5); });
 
             // The first icon is the starter, never viewed.
             game.Run("click Button_ShowCharacterInfo.ButtonShowCharacterInfoPanel", "wait 1");
@@ -177,14 +153,14 @@ public class MapTests
 
             game.Run("click CharacterInfoPanel.ButtonChooseCharacter", "wait 1");
             Assert.False(panel.gameObject.activeInHierarchy);
-            Assert.Equal(Key(0), Reg.Instance.CurrentCharacterID);
+            Assert.Equal(Game.Key(0), Reg.Instance.CurrentCharacterID);
             Assert.True(Icon(0).CurrentCharacterSelectedArrow.gameObject.activeSelf);
             Assert.True(Icon(0).CharacterSelectedEffect.gameObject.activeSelf);
             Assert.False(Icon(1).CurrentCharacterSelectedArrow.gameObject.activeSelf);
 
             game.Restart();
             game.Run("wait 4");
-            Assert.Equal(Key(0), Reg.Instance.CurrentCharacterID);
+            Assert.Equal(Game.Key(0), Reg.Instance.CurrentCharacterID);
         }
     }
 
@@ -194,10 +170,10 @@ public class MapTests
         using (var game = new Game(debug: true))
         {
             int week = UnityHelper.GetWeekOfYear();
-            ToMap(game, () =>
+            game.ToMap(() =>
             {
-                Unlock(2, 1);
-                Unlock(3, 2);
+                Game.Unlock(2, 1);
+                Game.Unlock(3, 2);
                 Reg.Instance.HighestScore = 90000;
                 // A weekly best from another week shows as 0.
                 Reg.Instance.LastWeekOfYearHighScore = 80000;
@@ -232,7 +208,7 @@ public class MapTests
     {
         using (var game = new Game())
         {
-            ToMap(game);
+            game.ToMap();
             game.Run("click CharacterMapManager.ButtonClickedRateButton");
             Assert.Contains(game.Lines, l => l.StartsWith("url market://details?id="));
             Reg.Instance.PlayerHasBeenAskedToRateGame = false;
@@ -255,7 +231,7 @@ public class MapTests
     {
         using (var game = new Game())
         {
-            ToMap(game);
+            game.ToMap();
             int mark = game.Text.Length;
             game.Run("click CharacterMapManager.ButtonLoadGameScene", "wait 3");
             string[] after = Since(game, mark);
@@ -272,7 +248,7 @@ public class MapTests
     {
         using (var game = new Game())
         {
-            ToMap(game);
+            game.ToMap();
             game.Run("click Button_DisplayLeaderboard.ButtonLeaderboardClicked");
             Assert.Equal(GPConnectionState.STATE_CONNECTED, GooglePlayConnection.State);
             // A best score of 0 is not submitted.

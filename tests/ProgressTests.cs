@@ -11,33 +11,10 @@ public class ProgressTests
 {
     static readonly Guid Starter = new Guid("87cc0517-8227-4e3c-8b98-77d6fb105d0d");
 
-    static Guid Key(int id)
-    {
-        return new TableData_Characters().LocalData.First(c => c.BallTypeID == id).CharacterSaveFileKey;
-    }
-
-    static void Unlock(int id, int order, int experience = 0)
-    {
-        Reg.Instance.UnlockCharacter(new Reg.CharacterProgress { CharacterGUID = Key(id), UnlockOrder = order, ExperienceGained = experience });
-    }
-
     static Model_Character Saved(int id)
     {
         // GetAllCharacters reads the progression back from the save file.
         return DatabaseManager.Instance.GetAllCharacters().First(c => c.BallTypeID == id);
-    }
-
-    /// <summary>
-    /// From the logo to the map. The setup runs on the main menu and is saved with the rest.
-    /// </summary>
-    static void ToMap(Game game, Action setup = null)
-    {
-        game.Run("wait 4");
-        // Stands for a finished tutorial.
-        Reg.Instance.Tutorial_Enabled = false;
-        if (setup != null) setup();
-        Reg.Instance.Save();
-        game.Run("click MainMenuManager.ButtonLoadGameScene", "wait 3");
     }
 
     /// <summary>
@@ -60,10 +37,10 @@ public class ProgressTests
             int week = UnityHelper.GetWeekOfYear();
             // Every character unlocked at level 5 (1294 experience), as after many rounds: the
             // reward can then only be bonus experience.
-            ToMap(game, () =>
+            game.ToMap(() =>
             {
                 Reg.Instance.CharacterProgression[0].ExperienceGained = 1294;
-                for (int id = 1; id < 16; id++) Unlock(id, id, 1294);
+                for (int id = 1; id < 16; id++) Game.Unlock(id, id, 1294);
                 Reg.Instance.HighestScore = 100000;
                 Reg.Instance.LastWeekOfYearHighScore = 120000;
                 Reg.Instance.LastWeekOfYearHighScoreWasRecorded = week;
@@ -118,7 +95,7 @@ public class ProgressTests
         using (var game = new Game(debug: true))
         {
             int week = UnityHelper.GetWeekOfYear();
-            ToMap(game, () =>
+            game.ToMap(() =>
             {
                 Reg.Instance.HighestScore = 500000;
                 Reg.Instance.LastWeekOfYearHighScore = 999999;
@@ -159,8 +136,8 @@ public class ProgressTests
             Reg.Instance.Tutorial_Enabled = false;
             Reg.Instance.HighestScore = 777;
             Reg.Instance.SoundEnabled = false;
-            Unlock(6, 1, 50);
-            Reg.Instance.CurrentCharacterID = Key(6);
+            Game.Unlock(6, 1, 50);
+            Reg.Instance.CurrentCharacterID = Game.Key(6);
             Reg.Instance.Save();
 
             game.Restart();
@@ -168,8 +145,8 @@ public class ProgressTests
             Assert.Equal(777, Reg.Instance.HighestScore);
             Assert.False(Reg.Instance.SoundEnabled);
             Assert.False(Reg.Instance.Tutorial_Enabled);
-            Assert.Equal(Key(6), Reg.Instance.CurrentCharacterID);
-            Assert.Equal(50, Reg.Instance.CharacterProgression.Single(p => p.CharacterGUID == Key(6)).ExperienceGained);
+            Assert.Equal(Game.Key(6), Reg.Instance.CurrentCharacterID);
+            Assert.Equal(50, Reg.Instance.CharacterProgression.Single(p => p.CharacterGUID == Game.Key(6)).ExperienceGained);
 
             File.WriteAllBytes(Path.Combine(game.DataDir, "GameSaveData.dat"), Enumerable.Repeat((byte)0xAB, 4000).ToArray());
             game.Restart();
@@ -182,7 +159,7 @@ public class ProgressTests
             // The rewritten file loads again; then reset data from the round's options.
             Reg.Instance.Tutorial_Enabled = false;
             Reg.Instance.HighestScore = 42;
-            Unlock(6, 1, 50);
+            Game.Unlock(6, 1, 50);
             Reg.Instance.Save();
             game.Restart();
             game.Run("wait 4");
@@ -204,7 +181,7 @@ public class ProgressTests
     {
         using (var game = new Game(debug: true))
         {
-            ToMap(game);
+            game.ToMap();
             game.Run("key U");
             Assert.Equal(16, Reg.Instance.CharacterProgression.Select(p => p.UnlockOrder).Distinct().Count());
             Assert.True(DatabaseManager.Instance.GetAllCharacters().All(c => c.IsUnlocked));
@@ -213,7 +190,7 @@ public class ProgressTests
             Assert.Single(Reg.Instance.CharacterProgression);
 
             // The round's keys.
-            ToMap(game);
+            game.ToMap();
             game.Run("click CharacterMapManager.ButtonLoadGameScene", "wait 3", "key U");
             Assert.True(DatabaseManager.Instance.GetAllCharacters().All(c => c.IsUnlocked));
             game.Run("key R");
@@ -232,7 +209,7 @@ public class ProgressTests
 
             game.Run("click ConsoleActions.UnlockCharacterByID 5");
             Assert.True(Saved(5).IsUnlocked);
-            Assert.Equal(1, Reg.Instance.CharacterProgression.Single(p => p.CharacterGUID == Key(5)).UnlockOrder);
+            Assert.Equal(1, Reg.Instance.CharacterProgression.Single(p => p.CharacterGUID == Game.Key(5)).UnlockOrder);
             game.Run("click ConsoleActions.UnlockRandomCharacter");
             Assert.Equal(3, DatabaseManager.Instance.GetAllCharacters().Count(c => c.IsUnlocked));
             Assert.Equal(new[] { 0, 1, 2 }, Reg.Instance.CharacterProgression.Select(p => p.UnlockOrder).OrderBy(o => o));
@@ -333,10 +310,10 @@ public class ProgressTests
             Reg.Instance.LoadCharacterProgression();
             Assert.Single(Reg.Instance.CharacterProgression);
 
-            Unlock(3, 1);
+            Game.Unlock(3, 1);
             Reg.Instance.Save();
             // Unsaved: a third unlock and a new best score.
-            Unlock(4, 2);
+            Game.Unlock(4, 2);
             Reg.Instance.HighestScore = 321;
             Assert.False(DatabaseManager.Instance.GetAllCharacters().First(c => c.BallTypeID == 4).IsUnlocked);
             Assert.Equal(2, Reg.Instance.CharacterProgression.Count);

@@ -13,7 +13,6 @@ namespace UnityEngine
         public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         public static bool GetKey(KeyCode key) => EngineHost.keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => EngineHost.keys.Contains(key) && !EngineHost.keysBefore.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => !EngineHost.keys.Contains(key) && EngineHost.keysBefore.Contains(key);
     }
 
     public struct Touch
