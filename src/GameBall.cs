@@ -62,8 +62,9 @@ public class GameBall : MonoBehaviour
 
     private void OnDisable()
     {
-        // Teardown only runs while the object is still active in the hierarchy.
-        if (!gameObject.activeInHierarchy)
+        // Teardown runs when the ball goes back to the pool, not when only this component is
+        // disabled.
+        if (gameObject.activeInHierarchy)
         {
             return;
         }

@@ -400,10 +400,13 @@ public class RoundTests
             Assert.Equal(1000, reg.CurrentScore);
 
             // A large ball counts four, so it and one more ball make a line of five.
-            Drag(game, FindLine(2, b => b.IsLargeBall(), (l, b) => b.GetBallType() == 0), release: false);
+            var withLarge = FindLine(2, b => b.IsLargeBall(), (l, b) => b.GetBallType() == 0);
+            Drag(game, withLarge, release: false);
             Assert.Equal("5", GameManager.Instance.BallLineTracker.BallCountTextMesh.text);
             game.Run("up", "wait 1");
             Assert.Equal(1500, reg.CurrentScore);
+            // Back in the pool it is a plain ball again, so its next use counts one.
+            Assert.False(withLarge[0].IsLargeBall());
         }
     }
 
