@@ -349,8 +349,8 @@ public class CharacterMath {
 	{
 		int level = GetLevelFromExperience(character.ExperienceGained );
 		
-		// Level 10 returns DescriptionLevel1 because this branch is checked first.
-		if( level <= 10 )
+		// The tiers match the ability's: below 10, 10 to 19, then 20 and above.
+		if( level < 10 )
 		{
 			return character.DescriptionLevel1;
 		}

@@ -65,9 +65,9 @@ public class DogCatAbility : BaseAbilityScript
 
         var groupBallTypes = allBallInLevel.GroupBy(i => i);
 
-        // Sorting by descending count and taking Last yields the least frequent type, despite the
-        // variable name. An empty list makes Last throw.
-        var mostBallsOfSameType = groupBallTypes.OrderByDescending(q => q.Count()).Last().Key;
+        // Sorting by descending count and taking First yields the most frequent type. An empty
+        // list makes First throw.
+        var mostBallsOfSameType = groupBallTypes.OrderByDescending(q => q.Count()).First().Key;
 
         var allBalls = GameObject.FindGameObjectsWithTag("GameBall");
         var numberOfBalls = 0;

@@ -128,8 +128,10 @@ public class AbilityTests
                     Assert.True(before.Count(b => b.IsLargeBall()) > large, "no ball made large");
                     break;
                 case 10:
-                    // Three balls of one colour run off the board without scoring.
+                    // Three balls of the colour the board holds most of run off without scoring.
                     Assert.True(before.Count(b => !b.gameObject.activeInHierarchy) >= 3, "no balls chased away");
+                    int most = before.Where(b => types[b] < 16 && types[b] != 10).GroupBy(b => types[b]).OrderByDescending(g => g.Count()).First().Key;
+                    Assert.All(before.Where(b => !b.gameObject.activeInHierarchy), b => Assert.Equal(most, types[b]));
                     Assert.Equal(score, Reg.Instance.CurrentScore);
                     break;
                 case 13:

@@ -235,9 +235,10 @@ public class ProgressTests
         Assert.Equal(12, math.GetExperienceFromGameScore(12345));
 
         Model_Character cat = new TableData_Characters().LocalData[0];
-        // Level 10 (7282 experience) still has the first description; 11 the second, 20 the third.
-        Assert.Equal(new[] { cat.DescriptionLevel1, cat.DescriptionLevel1, cat.DescriptionLevel2, cat.DescriptionLevel3 },
-            new[] { 0, 7282, 8090, 29206 }.Select(xp => { cat.ExperienceGained = xp; return math.GetAbilityDescriptionFromLevel(cat); }));
+        // The descriptions change with the ability's tier: level 9 (6552 experience) has the first,
+        // level 10 the second, level 20 the third.
+        Assert.Equal(new[] { cat.DescriptionLevel1, cat.DescriptionLevel2, cat.DescriptionLevel3 },
+            new[] { 6552, 6553, 29205 }.Select(xp => { cat.ExperienceGained = xp; return math.GetAbilityDescriptionFromLevel(cat); }));
     }
 
     [Fact]
