@@ -47,7 +47,9 @@ static class Assets
         {
             case "GameBall":
                 a.tag = "GameBall";
-                Circle(a, 0.3f, false);
+                // A small collider: with no physics to push the balls of a wave apart, they stay
+                // where they spawn, and a finger line must still find its way between them.
+                Circle(a, 0.15f, false);
                 a.AddComponent<Rigidbody2D>();
                 var ball = a.AddComponent<GameBall>();
                 ball.BallSpriteRenderer = Scenes.Child(a.transform, "Sprite").AddComponent<SpriteRenderer>();

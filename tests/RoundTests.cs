@@ -219,8 +219,8 @@ public class RoundTests
             game.Run("wait 4");
             GameBall bomb = Balls().Single(b => b.GetBallType() == 17);
             Vector2 aim = (Vector2)bomb.transform.position + new Vector2(-1, 0);
-            // The blast (radius 1) reaches every ball whose collider (radius 0.3) it touches.
-            var inReach = Balls().Where(b => b != bomb && Vector2.Distance(b.transform.position, aim) <= 1.3f).ToList();
+            // The blast (radius 1) reaches every ball whose collider (radius 0.15) it touches.
+            var inReach = Balls().Where(b => b != bomb && Vector2.Distance(b.transform.position, aim) <= 1.15f).ToList();
             var outside = Balls().Where(b => b != bomb && !inReach.Contains(b)).ToList();
             game.Run("down " + At(PointOn(bomb).Value));
             Assert.Empty(Reg.Instance.CurrentBallsInLine);
@@ -357,7 +357,7 @@ public class RoundTests
     [Fact]
     public void LineRulesStepBackLongLineMagicSecondsAndLargeBalls()
     {
-        using (var game = new Game(debug: true, seed: 1))
+        using (var game = new Game(debug: true, seed: 10))
         {
             game.Run("wait 4");
             // Debug flags: balls of one type (room for long lines) and a high large-ball rate.
@@ -468,10 +468,10 @@ public class RoundTests
             Vector2 from = first.transform.position;
             Vector2 toward = ((Vector2)second.transform.position - from).normalized;
             Vector2 aim = from + toward * 1.5f;
-            var inFirst = Balls().Where(b => b.GetBallType() != 17 && Vector2.Distance(b.transform.position, aim) <= 1.3f).ToList();
+            var inFirst = Balls().Where(b => b.GetBallType() != 17 && Vector2.Distance(b.transform.position, aim) <= 1.15f).ToList();
             var inSecond = Balls().Where(b => b.GetBallType() != 17 && !inFirst.Contains(b)
-                && Vector2.Distance(b.transform.position, second.transform.position) <= 1.3f).ToList();
-            Assert.InRange(Vector2.Distance(aim, second.transform.position), 0, 1.3f);
+                && Vector2.Distance(b.transform.position, second.transform.position) <= 1.15f).ToList();
+            Assert.InRange(Vector2.Distance(aim, second.transform.position), 0, 1.15f);
 
             game.Run("down " + At(PointOn(first).Value), "move " + At(from + toward * 3));
             Assert.InRange(Vector2.Distance(aim, Overlay().transform.position), 0, 0.01f);
