@@ -2,6 +2,7 @@
 // stand-in, registers the scenes and assets, loads the first scene, then runs commands (frames,
 // clicks, finger and keys) and prints what the game shows.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -79,8 +80,9 @@ public class GameHost
     }
 
     /// <summary>
-    /// Calls a public method on the first active object that carries a component of that type, as
-    /// a button or toggle would, then runs one frame.
+    /// Calls a public method on the first active object that carries a component of that type, or
+    /// on the first component of the first active object of that name that has it, as a button or
+    /// toggle would, then runs one frame.
     /// </summary>
     void Click(string target, string arg)
     {
@@ -89,13 +91,22 @@ public class GameHost
         string methodName = dot > 0 ? target.Substring(dot + 1) : "";
         Type type = typeof(Reg).Assembly.GetTypes().Concat(typeof(GameObject).Assembly.GetTypes())
             .FirstOrDefault(t => t.Name == typeName && typeof(Component).IsAssignableFrom(t));
-        Component comp = type == null ? null : EngineHost.SceneObjects
-            .Where(o => o.activeInHierarchy).Select(o => o.GetComponent(type)).FirstOrDefault(c => c != null);
-        if (comp == null) { Print("error no " + typeName); return; }
+        var active = EngineHost.SceneObjects.Where(o => o.activeInHierarchy);
+        List<Component> comps = type != null
+            ? active.Select(o => o.GetComponent(type)).Where(c => c != null).Take(1).ToList()
+            : active.Where(o => o.name == typeName).Take(1).SelectMany(o => o.GetComponents<Component>()).ToList();
+        if (comps.Count == 0) { Print("error no " + typeName); return; }
 
         int given = arg == null ? 0 : 1;
-        MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m =>
-            m.Name == methodName && m.GetParameters().Length >= given && m.GetParameters().Count(q => !q.IsOptional) <= given);
+        Component comp = null;
+        MethodInfo method = null;
+        foreach (Component c in comps)
+        {
+            method = c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m =>
+                m.Name == methodName && m.GetParameters().Length >= given && m.GetParameters().Count(q => !q.IsOptional) <= given);
+            comp = c;
+            if (method != null) break;
+        }
         if (method == null) { Print("error no " + target); return; }
 
         ParameterInfo[] ps = method.GetParameters();

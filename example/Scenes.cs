@@ -124,7 +124,14 @@ static class Scenes
         Box(container, 20, 1);
 
         Add<HUDFPS>();
-        Add<TweenRotateSprite>("Effect_RotatingRays").Duration = 4f;
+        var rays = Add<TweenRotateSprite>("Effect_RotatingRays");
+        rays.Duration = 4f;
+        rays.gameObject.AddComponent<SpriteRenderer>();
+        var fade = rays.gameObject.AddComponent<FadeInOutEffect>();
+        fade.Enabled = true;
+        fade.FadeDuration = 2f;
+        fade.FadeFromAlpha = 0.3f;
+        fade.FadeToAlpha = 0.8f;
         var rock = Add<Tween_RotatePunch>("CurrentCharacterRocking");
         rock.AnimationDelay = 0.5f;
         rock.RotationDistance = 15f;
@@ -194,11 +201,14 @@ static class Scenes
         Nest(map, "HighScorePanel", "HighScoreContentPanel", "HighScoreBlackMaskOverlay", "CharacterImageTopLeft",
             "CharacterImageTopRight", "CharacterImageBottomLeft", "CharacterImageBottomRight", "HighScoreText");
 
-        // The console's actions redraw the map's experience bar.
-        Type consoleType = typeof(Reg).Assembly.GetType("ConsoleActions");
-        var console = (MonoBehaviour)new GameObject(consoleType.Name).AddComponent(consoleType);
-        consoleType.GetField("ExperienceProgressBar").SetValue(console, map.CharacterExperienceBar);
-        Fill(console);
+        // The console's actions, in a debug build only, redraw the map's experience bar.
+        if (EngineHost.IsDebugBuild)
+        {
+            Type consoleType = typeof(Reg).Assembly.GetType("ConsoleActions");
+            var console = (MonoBehaviour)new GameObject(consoleType.Name).AddComponent(consoleType);
+            consoleType.GetField("ExperienceProgressBar").SetValue(console, map.CharacterExperienceBar);
+            Fill(console);
+        }
         Add<Button_DisplayLeaderboard>();
     }
 

@@ -26,11 +26,11 @@ public class BallSpawner : MonoBehaviour
         Messenger.AddListener<GenericMessage>(Constants.Messages.Global_GameStarted.ToString(), StartBallSpawner);
 
         _characterMath = new CharacterMath();
+        _allCharacters = DatabaseManager.Instance.GetAllCharacters(false, true);
     }
 
     void StartBallSpawner(GenericMessage message)
     {
-        _allCharacters = DatabaseManager.Instance.GetAllCharacters(false, true);
         CreateNewBallLine();
         StartCoroutine(WaitAndFillStartScreen());
     }

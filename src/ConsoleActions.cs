@@ -34,6 +34,10 @@ internal class ConsoleActions : MonoBehaviour
         Reg.Instance.CurrentCharacter.ExperienceGained = Reg.Instance.CurrentCharacter.ExperienceGained + xpToAdd;
 
         Reg.Instance.UpdateCharacterProgress(Reg.Instance.CurrentCharacter);
+        Reg.Instance.Save();
+        // The map's icons hold the characters as they were read, so they are read again.
+        CharacterMapManager.Instance.ResetAllButtons();
+        CharacterMapManager.Instance.GenerateMapIcons();
 
         ExperienceProgressBar.SetExperienceLevel(Reg.Instance.CurrentCharacter, 0);
         MagicAbilityProgressBar.SetExperienceLevel(Reg.Instance.CurrentCharacter);
@@ -44,6 +48,10 @@ internal class ConsoleActions : MonoBehaviour
         Reg.Instance.CurrentCharacter.ExperienceGained = 0;
 
         Reg.Instance.UpdateCharacterProgress(Reg.Instance.CurrentCharacter);
+        Reg.Instance.Save();
+        // The map's icons hold the characters as they were read, so they are read again.
+        CharacterMapManager.Instance.ResetAllButtons();
+        CharacterMapManager.Instance.GenerateMapIcons();
 
         ExperienceProgressBar.SetExperienceLevel(Reg.Instance.CurrentCharacter, 0);
         MagicAbilityProgressBar.SetExperienceLevel(Reg.Instance.CurrentCharacter);

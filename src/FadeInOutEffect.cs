@@ -11,10 +11,12 @@ public class FadeInOutEffect : MonoBehaviour
 
     private void OnEnable()
     {
-        // When enabled, nothing happens yet because the branch is empty.
+        // When enabled, the sprite fades from FadeFromAlpha to FadeToAlpha and back, endlessly.
         if (Enabled)
         {
-
+            SpriteRenderer sprite = GetComponent<SpriteRenderer>();
+            sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, FadeFromAlpha);
+            sprite.DOFade(FadeToAlpha, FadeDuration).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo).Play();
         }
     }
 }

@@ -1,12 +1,12 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class Rigidbody2DExtension
 {
     /// <summary>
-    /// Shared by every body: a second Pause overwrites the stored velocity, so all bodies resume
-    /// with the last one paused.
+    /// Each paused body's velocity, kept until it resumes.
     /// </summary>
-    private static Vector3 velocity;
+    private static Dictionary<Rigidbody2D, Vector3> velocities = new Dictionary<Rigidbody2D, Vector3>();
     private static Vector3 angularVelocity;
 
     public static void AddExplosionForce(this Rigidbody2D body, float explosionForce, Vector3 explosionPosition, float explosionRadius)
@@ -34,7 +34,7 @@ public static class Rigidbody2DExtension
 
     public static void Pause(this Rigidbody2D rb)
     {
-        velocity = rb.velocity;
+        velocities[rb] = rb.velocity;
         // Kinematic bodies ignore forces, which freezes them until UnPause.
         rb.isKinematic = true;
     }
@@ -42,6 +42,11 @@ public static class Rigidbody2DExtension
     public static void UnPause(this Rigidbody2D rb)
     {
         rb.isKinematic = false;
-        rb.velocity = velocity;
+        Vector3 velocity;
+        if (velocities.TryGetValue(rb, out velocity))
+        {
+            rb.velocity = velocity;
+            velocities.Remove(rb);
+        }
     }
 }

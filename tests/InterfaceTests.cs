@@ -42,6 +42,9 @@ public class InterfaceTests
         {
             game.ToRound();
             Transform rays = Named("Effect_RotatingRays").transform;
+            Rigidbody2D[] bodies = GameObject.FindGameObjectsWithTag("GameBall").Take(2).Select(o => o.GetComponent<Rigidbody2D>()).ToArray();
+            bodies[0].velocity = new Vector2(1, 0);
+            bodies[1].velocity = new Vector2(0, 2);
             game.Run("click Panel_Options.ShowOptionsPanel");
             Assert.True(Shown("OptionsPanel"));
             Assert.False(Reg.Instance.GameRunning);
@@ -60,6 +63,9 @@ public class InterfaceTests
             Assert.True(Reg.Instance.GameRunning);
             Assert.True(Reg.Instance.CurrentTime < time);
             Assert.NotEqual(angle, rays.eulerAngles.z);
+            // Each ball moves on as it did before the pause.
+            Assert.Equal(new Vector2(1, 0), bodies[0].velocity);
+            Assert.Equal(new Vector2(0, 2), bodies[1].velocity);
 
             // Back to the map, once confirmed.
             game.Run("click Panel_Options.ShowOptionsPanel", "click Panel_Options.Button_BackToMap");
@@ -190,6 +196,18 @@ public class InterfaceTests
     }
 
     [Fact]
+    public void SkippingTheFirstStepStillGivesTheMagicStepItsBalls()
+    {
+        using (var game = new Game())
+        {
+            // The magic step's waves come before the round's Go.
+            game.Run("wait 4", "click MainMenuManager.ButtonLoadGameScene", "wait 5", "click TutorialManager.SkipTutorialStep",
+                "click TutorialManager.TryStartTutorialStep", "wait 2");
+            Assert.Equal(7, GameObject.FindGameObjectsWithTag("GameBall").Length);
+        }
+    }
+
+    [Fact]
     public void TutorialStepsEndOnlyFromTheirOwnActionStep()
     {
         using (var game = new Game())
@@ -228,8 +246,12 @@ public class InterfaceTests
             Assert.True(scrolled.mainTextureOffset.x > 0 && scrolled.mainTextureOffset.y > 0);
             Transform rays = Named("Effect_RotatingRays").transform, rocking = Named("CurrentCharacterRocking").transform;
             float raysAngle = rays.eulerAngles.z, rockingAngle = rocking.eulerAngles.z;
+            float raysAlpha = rays.GetComponent<SpriteRenderer>().color.a;
             game.Run("wait 0.5");
             Assert.NotEqual(raysAngle, rays.eulerAngles.z);
+            // The rays fade between their two alphas.
+            Assert.NotEqual(raysAlpha, rays.GetComponent<SpriteRenderer>().color.a);
+            Assert.InRange(rays.GetComponent<SpriteRenderer>().color.a, 0.3f, 0.8f);
             Assert.NotEqual(rockingAngle, rocking.eulerAngles.z);
 
             // The title's outline and its own underlay material, the shared one left alone.

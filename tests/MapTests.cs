@@ -140,27 +140,35 @@ public class MapTests
     {
         using (var game = new Game())
         {
-            game.ToMap(() => { Game.Unlock(5, 1); Reg.Instance.CurrentCharacterID = Game.Key(5); });
+            game.ToMap(() => Game.Unlock(5, 1));
+            // The console's actions are in a debug build only.
+            game.Run("click ConsoleActions.UnlockCharacterByID 7");
+            Assert.Equal("error no ConsoleActions", game.Lines.Last(l => l.Length > 0));
 
-            // The first icon is the starter, never viewed.
-            game.Run("click Button_ShowCharacterInfo.ButtonShowCharacterInfoPanel", "wait 1");
+            // The second icon, tapped by name, is the unlocked character, never viewed.
+            Assert.True(Icon(1).transform.Find("IsNewPanel").gameObject.activeSelf);
+            game.Run("click CharacterMapIcon_1.ButtonShowCharacterInfoPanel", "wait 1");
             CharacterInfoPanel panel = Find<CharacterInfoPanel>();
             Assert.True(panel.gameObject.activeInHierarchy);
-            Assert.Equal("Beam Cat", panel.CharacterName.text);
-            Assert.False(Icon(0).transform.Find("IsNewPanel").gameObject.activeSelf);
+            Assert.Equal("Chicken Cat", panel.CharacterName.text);
+            Assert.False(Icon(1).transform.Find("IsNewPanel").gameObject.activeSelf);
             // GetAllCharacters reads the progression back from the save file.
-            Assert.True(DatabaseManager.Instance.GetAllCharacters().First(c => c.BallTypeID == 0).ViewedOnce);
+            Assert.True(DatabaseManager.Instance.GetAllCharacters().First(c => c.BallTypeID == 5).ViewedOnce);
 
             game.Run("click CharacterInfoPanel.ButtonChooseCharacter", "wait 1");
             Assert.False(panel.gameObject.activeInHierarchy);
-            Assert.Equal(Game.Key(0), Reg.Instance.CurrentCharacterID);
-            Assert.True(Icon(0).CurrentCharacterSelectedArrow.gameObject.activeSelf);
-            Assert.True(Icon(0).CharacterSelectedEffect.gameObject.activeSelf);
-            Assert.False(Icon(1).CurrentCharacterSelectedArrow.gameObject.activeSelf);
+            Assert.Equal(Game.Key(5), Reg.Instance.CurrentCharacterID);
+            Assert.True(Icon(1).CurrentCharacterSelectedArrow.gameObject.activeSelf);
+            Assert.True(Icon(1).CharacterSelectedEffect.gameObject.activeSelf);
+            Assert.False(Icon(0).CurrentCharacterSelectedArrow.gameObject.activeSelf);
+
+            game.Run("click CharacterMapManager.ButtonLoadGameScene", "wait 3");
+            Assert.Equal("Chicken Cat", Reg.Instance.CurrentCharacter.Name);
+            Assert.IsType<ChickenCatAbility>(Reg.Instance.CurrentCharacterAbility);
 
             game.Restart();
             game.Run("wait 4");
-            Assert.Equal(Game.Key(0), Reg.Instance.CurrentCharacterID);
+            Assert.Equal(Game.Key(5), Reg.Instance.CurrentCharacterID);
         }
     }
 

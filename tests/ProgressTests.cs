@@ -203,6 +203,9 @@ public class ProgressTests
             game.Run("click ConsoleActions.UpdateXP 500", "wait 2");
             Assert.Equal(500, Reg.Instance.CharacterProgression[0].ExperienceGained);
             Assert.Equal("3/30", bar.CurrentLevelText.text);
+            // Kept: the info panel reads the characters again from the save.
+            game.Run("click CharacterMapIcon_0.ButtonShowCharacterInfoPanel");
+            Assert.Equal("3/30", EngineHost.SceneObjects.Select(o => o.GetComponent<CharacterInfoPanel>()).First(c => c != null).ExperienceProgressBar.CurrentLevelText.text);
             game.Run("click ConsoleActions.ResetXP", "wait 2");
             Assert.Equal(0, Reg.Instance.CharacterProgression[0].ExperienceGained);
             Assert.Equal("1/30", bar.CurrentLevelText.text);
