@@ -49,7 +49,6 @@ internal class ConsoleActions : MonoBehaviour
 
         Reg.Instance.UpdateCharacterProgress(Reg.Instance.CurrentCharacter);
         Reg.Instance.Save();
-        // The map's icons hold the characters as they were read, so they are read again.
         CharacterMapManager.Instance.ResetAllButtons();
         CharacterMapManager.Instance.GenerateMapIcons();
 
