@@ -96,14 +96,9 @@ public class BallLineTracker : MonoBehaviour
             }
         }
 
-        if (_mouseDown && Reg.Instance.CurrentBallsInLine.Count > 0)
+        // A line whose colour is Bomb takes no further balls, but it is still released below.
+        if (_mouseDown && Reg.Instance.CurrentBallsInLine.Count > 0 && _currentLineColourType != (int) BallType.Bomb)
         {
-            // A line whose colour is Bomb takes no further balls, so it stays at its first ball.
-            if (_currentLineColourType == (int) BallType.Bomb)
-            {
-                return;
-            }
-
             RaycastHit2D hit;
 
             var entity = UnityHelper.FindEntityRayCastNonAlloc(

@@ -29,6 +29,12 @@ public class BallSpawner : MonoBehaviour
         _allCharacters = DatabaseManager.Instance.GetAllCharacters(false, true);
     }
 
+    void OnDestroy()
+    {
+        Messenger.RemoveListener<BallLineDestroyedMessage>(Constants.Messages.Balls_Line_Destroyed_Started.ToString(), Balls_Line_Destroyed);
+        Messenger.RemoveListener<GenericMessage>(Constants.Messages.Global_GameStarted.ToString(), StartBallSpawner);
+    }
+
     void StartBallSpawner(GenericMessage message)
     {
         CreateNewBallLine();

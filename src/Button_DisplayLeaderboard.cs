@@ -23,6 +23,10 @@ public class Button_DisplayLeaderboard : MonoBehaviour {
     /// On failure only the code is logged and no leaderboard is shown.
     /// </summary>
     void ActionConnectionResultReceived(GooglePlayConnectionResult result) {
+        // Each click adds both connection handlers again, so the first event of a connection
+        // removes them.
+        GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
+        GooglePlayConnection.ActionPlayerConnected -= OnPlayerConnected;
         if(result.IsSuccess) {
             OnPlayerConnected();
         } else {
@@ -32,6 +36,8 @@ public class Button_DisplayLeaderboard : MonoBehaviour {
     }
 
     void OnPlayerConnected() {
+        GooglePlayConnection.ActionConnectionResultReceived -= ActionConnectionResultReceived;
+        GooglePlayConnection.ActionPlayerConnected -= OnPlayerConnected;
         //we can submit and load leaderboards from this moment
         GooglePlayManager.Instance.LoadLeaderBoards();
     }

@@ -55,9 +55,10 @@ public class Button_ShowCharacterInfo : MonoBehaviour
             
             this.CurrentCharacterSelectedArrow.gameObject.SetActive(true);
             
-            // Restart resets the arrow to its start before a new looping tween is added, so the
-            // yoyo offset does not drift when the icon is set again.
+            // Restart resets the arrow to its start and Kill drops that old loop before a new
+            // looping tween is added, so the yoyo offset does not drift when the icon is set again.
             this.CurrentCharacterSelectedArrow.DORestart(true);
+            this.CurrentCharacterSelectedArrow.DOKill();
             // The relative move of 0.24 down loops forever as a yoyo, so the arrow bobs between
             // its start and 0.24 below it.
             this.CurrentCharacterSelectedArrow.DOMoveY(-0.24f, 1f).SetRelative().SetEase(Ease.InOutQuad).SetLoops(-1,LoopType.Yoyo);
@@ -79,6 +80,8 @@ public class Button_ShowCharacterInfo : MonoBehaviour
         }
 
         //Blink animations
+        // A blink built for an earlier character is dropped, as auto kill is off.
+        this.blinkSequence.Kill();
         if (this._relatedCharacter.BallTypeID == 3) {
             this.blinkSequence = DOTween.Sequence();
             // Auto kill is off so TryBlinkSprite can restart the same sequence on every call.

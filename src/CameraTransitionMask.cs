@@ -58,15 +58,15 @@ public class CameraTransitionMask : MonoBehaviour {
     // Use this for initialization
     void Start () {
         // With autoload, the scene switch is hooked to the end transition's completion, after
-        // SceneLoadDelay seconds.
+        // SceneLoadDelay seconds, so the start transition's completion does not run it.
         if (this.AutoloadNextScene) {
-            this.CallOnComplete += TryAutoSwitchScene;
             this.StartSafeCoroutine(WaitAndLoadScene(this.SceneLoadDelay));
         }
 	}
 
     IEnumerator WaitAndLoadScene(float wait) {
         yield return new WaitForSeconds(wait);
+        this.CallOnComplete += TryAutoSwitchScene;
 
         // Icon takes priority; if neither end flag is set, the next scene never loads.
         if (this.FadeEndSceneIconMask) {

@@ -88,8 +88,8 @@ public class CharacterMapManager : MonoBehaviour
     List<GameObject> _allCharacterIcons = new List<GameObject>();
 
     void Update(){
-        // GetKey fires on every frame while Escape is held, so ShowExitPanel is called repeatedly.
-        if(Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape)){
+        // Escape is the Android back button, taken once a press.
+        if(Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)){
             ExitGamePanel.ShowExitPanel();
         }
 

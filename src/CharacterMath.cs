@@ -195,16 +195,16 @@ public class CharacterMath {
 		// This roll will need to roll between 0 - 10,000;
 		
 		int percMythicAdjusted = Mathf.RoundToInt((percMythic + scoreBonus)*100 );
-		int percLegendaryAdjusted = Mathf.RoundToInt( (percLegendary + scoreBonus2)*100 );
-		int percEpicAdjusted = Mathf.RoundToInt((percEpic + scoreBonus3)*100 );
-		int percRareAdjusted = Mathf.RoundToInt((percRare+ scoreBonus4)*100 );
-		int percNormalAdjusted = Mathf.RoundToInt((percNormal+ scoreBonus5)*100 );
+		int percLegendaryAdjusted = percMythicAdjusted + Mathf.RoundToInt( (percLegendary + scoreBonus2)*100 );
+		int percEpicAdjusted = percLegendaryAdjusted + Mathf.RoundToInt((percEpic + scoreBonus3)*100 );
+		int percRareAdjusted = percEpicAdjusted + Mathf.RoundToInt((percRare+ scoreBonus4)*100 );
+		int percNormalAdjusted = percRareAdjusted + Mathf.RoundToInt((percNormal+ scoreBonus5)*100 );
 		// The roll is in hundredths of a percent. For example, a base chance of 1 at a score of
 		// 100000 gives (1 + 0.1) × 100 = 110.
 		int roll = UnityHelper.RandomRollInclusive(0,10000);
 		
-		// The tiers are tested from rarest to most common against their own thresholds, so the
-		// first threshold above the roll wins.
+		// Each threshold adds its tier's share to the rarer tiers' ones, so the tiers are tested
+		// from rarest to most common and the first threshold above the roll wins.
 		if( roll < percMythicAdjusted)
 		{
 			return 5;

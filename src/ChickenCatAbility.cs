@@ -88,20 +88,19 @@ public class ChickenCatAbility : BaseAbilityScript
                 s.SetLoops(4);
                 s.Play();
             }
-            MasterAudio.PlaySound("character_ability_cupcakeCat");
-            var sequence = DOTween.Sequence();
-            sequence.AppendInterval(1.2f);
-            // Finish is broadcast only when at least one candidate ball exists. With none,
-            // OnAbilityFinish is never sent from here and GameCutscene stays as it was.
-            sequence.AppendCallback(() =>
-            {
-                Reg.Instance.GameCutscene = false;
-                GameManager.Instance.SimulateFingerCancel();
-                Messenger.Broadcast(Messages.CharacterAbility_OnFinish.ToString(),
-                    new GenericMessage());
-            });
-            sequence.Play();
         }
+        MasterAudio.PlaySound("character_ability_cupcakeCat");
+        var sequence = DOTween.Sequence();
+        sequence.AppendInterval(1.2f);
+        // Finish is broadcast even when no candidate ball exists, so the cutscene always ends.
+        sequence.AppendCallback(() =>
+        {
+            Reg.Instance.GameCutscene = false;
+            GameManager.Instance.SimulateFingerCancel();
+            Messenger.Broadcast(Messages.CharacterAbility_OnFinish.ToString(),
+                new GenericMessage());
+        });
+        sequence.Play();
     }
 
     #endregion

@@ -60,8 +60,7 @@ public class CupcakeCatAbility : BaseAbilityScript
         var randomBalls =
             allBalls.Where(q => q.GetComponent<GameBall>().IsInteractable(true)).ToList();
 
-        // With no interactable balls, no finish message is broadcast and GameCutscene is not
-        // cleared.
+        // With no interactable balls, nothing is converted, but the finish below still runs.
         if (randomBalls.Count > 0)
         {
             var randomChosenBalls = randomBalls.GetRandomItemsFromList(_numberOfBallsToConvert).ToList();
@@ -80,21 +79,21 @@ public class CupcakeCatAbility : BaseAbilityScript
                 s.SetLoops(4);
                 s.Play();
             }
-            MasterAudio.PlaySound("character_ability_cupcakeCat");
-            var sequence = DOTween.Sequence();
-            sequence.AppendInterval(1.2f);
-            sequence.AppendCallback(() =>
-            {
-                // The simulated release is sent before the cutscene flag clears and before the
-                // finish broadcast.
-                GameManager.Instance.SimulateFingerReleased(Vector2.zero);
-
-                Reg.Instance.GameCutscene = false;
-                Messenger.Broadcast(Messages.CharacterAbility_OnFinish.ToString(),
-                    new GenericMessage());
-            });
-            sequence.Play();
         }
+        MasterAudio.PlaySound("character_ability_cupcakeCat");
+        var sequence = DOTween.Sequence();
+        sequence.AppendInterval(1.2f);
+        sequence.AppendCallback(() =>
+        {
+            // The simulated release is sent before the cutscene flag clears and before the
+            // finish broadcast.
+            GameManager.Instance.SimulateFingerReleased(Vector2.zero);
+
+            Reg.Instance.GameCutscene = false;
+            Messenger.Broadcast(Messages.CharacterAbility_OnFinish.ToString(),
+                new GenericMessage());
+        });
+        sequence.Play();
     }
 
     #endregion

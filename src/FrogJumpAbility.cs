@@ -61,16 +61,17 @@ public class FrogJumpAbility : BaseAbilityScript
 
     private void ConvertRandomBall()
     {
-        // Types 16 and 17 are excluded as candidates.
+        // Types 16 and 17 are excluded as candidates, and so are balls already converted to 4.
         _allBalls =
             GameObject.FindGameObjectsWithTag("GameBall").Where(q => q.GetComponent<GameBall>().IsInteractable(true) &&
-                                                                             q.GetComponent<GameBall>().GetBallType() != 16 && q.GetComponent<GameBall>().GetBallType() != 17)
+                                                                             q.GetComponent<GameBall>().GetBallType() != 16 && q.GetComponent<GameBall>().GetBallType() != 17
+                                                                             && q.GetComponent<GameBall>().GetBallType() != 4)
                 .ToList();
         GameObject highestBall = null;
         foreach (var ball in _allBalls)
         {
-            // The first candidate is taken without the type-4 and raycast checks, so it can win
-            // when nothing higher qualifies.
+            // The first candidate is taken without the raycast check, so it can win when nothing
+            // higher qualifies.
             if (highestBall == null)
             {
                 highestBall = ball;

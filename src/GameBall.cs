@@ -133,8 +133,8 @@ public class GameBall : MonoBehaviour
     public void SetLargeBall(bool isLargeBall)
     {
         _isLargeBall = isLargeBall;
-        // Scale is always set to 1.4 even when isLargeBall is false.
-        transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);
+        // A large ball is scaled to 1.4; a ball that is not goes back to its own scale.
+        transform.localScale = isLargeBall ? new Vector3(1.4f, 1.4f, 1.4f) : new Vector3(_originalTransformScale, _originalTransformScale);
     }
 
     public int GetBallType()
@@ -352,7 +352,12 @@ public class GameBall : MonoBehaviour
                     secondaryExplosionSequence.AppendInterval(timeInterval);
                     secondaryExplosionSequence.AppendCallback(() =>
                     {
-                        script.ExplodeBombBall(script.transform.position);
+                        // An earlier bomb of the chain may have set this one off already, and
+                        // the pool may have made it another ball since.
+                        if (script.GetBallType() == 17 && script.IsInteractable())
+                        {
+                            script.ExplodeBombBall(script.transform.position);
+                        }
                     });
 
                     timeInterval += 0.1f;

@@ -265,11 +265,10 @@ public class InterfaceManager : MonoBehaviour
 	/// </summary>
 	private void Update () 
 	{
-		// Escape here is the Android back button. GetKey fires on every frame the key is held, not
-		// just once.
+		// Escape here is the Android back button, taken once a press.
 		if (Application.platform == RuntimePlatform.Android)
 		{
-			if (Input.GetKey(KeyCode.Escape))
+			if (Input.GetKeyDown(KeyCode.Escape))
 			{
 				OptionsPanel.ShowOptionsPanel();
 			}
@@ -533,7 +532,8 @@ public class InterfaceManager : MonoBehaviour
 			_rewardIsBonusExperience = true;
 		}
 
-		totalExperienceGained += _characterMath.GetExperienceFromGameScore(Reg.Instance.CurrentScore);
+		// The level ability's score bonus counts, though LevelAbilityScoreAdded adds it further down.
+		totalExperienceGained += _characterMath.GetExperienceFromGameScore(Reg.Instance.CurrentScore + _characterMath.GetGameScoreWithLevelAbility());
 
 		if (_rewardIsBonusExperience)
 		{
@@ -955,6 +955,7 @@ public class InterfaceManager : MonoBehaviour
 			levelAbilityBonusSequence.AppendCallback(() =>
 			{
 				Reg.Instance.GameRunning = true;
+				Reg.Instance.GameCutscene = false;
 			});
 
 			levelAbilityBonusSequence.AppendCallback(() =>
@@ -976,6 +977,10 @@ public class InterfaceManager : MonoBehaviour
 
         // Since this isn't called in the Update() loop, this newBonusScore won't change.
         int newBonusScore = (Reg.Instance.CurrentScore + bonusScore);
+
+        // If the level ability proc'ed, add it to the game score: now, so the high, weekly and
+        // last scores and the leaderboard that RunGameOver records next include it.
+        Reg.Instance.CurrentScore += bonusScore;
 
         gameOverSequence.AppendCallback(() =>
         {
@@ -1003,12 +1008,6 @@ public class InterfaceManager : MonoBehaviour
         gameOverSequence.AppendCallback(() =>
         {
             CurrentScoreGrayBackgroundText.text = newBonusScore.ToString("#,##0");
-        });
-
-        // If the level ability proc'ed, add it to the game score.
-        gameOverSequence.AppendCallback(() =>
-        {
-            Reg.Instance.CurrentScore += bonusScore;
         });
 
         gameOverSequence.AppendInterval(0.001f);

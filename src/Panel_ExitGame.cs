@@ -33,13 +33,16 @@ public class Panel_ExitGame : MonoBehaviour {
     }
 
     /// <summary>
-    /// Cancel hides the panel but does not unpause the game.
+    /// Cancel hides the panel and unpauses the game that opening it paused.
     /// </summary>
     public void CancelButton() {
         if (this._isActive) {
             this.ContentPanel.gameObject.SetActive(false);
             this.BlackOverlayMask.gameObject.SetActive(false);
             this._isActive = false;
+            if (InterfaceManager.Instance != null) {
+                InterfaceManager.Instance.ToggleGamePaused(false);
+            }
         }
     }
 

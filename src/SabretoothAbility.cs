@@ -46,10 +46,10 @@ public class SabretoothAbility : BaseAbilityScript
 
     private void AnimateEffect()
     {
-        var currentScale = 1.5f;
+        var currentScale = 1f;
 
-        // The default is 1.5; level 2 is 1.2 and level 3 is 1.5, so level 2 gets a smaller zone
-        // than the default.
+        // Level 1 keeps the default of 1; level 2 is 1.2 and level 3 is 1.5, so each level gets a
+        // larger zone.
         if (_currentLevel == 2)
         {
             currentScale = 1 + UnityHelper.GetPercentageOfNumber(1, 20);

@@ -156,8 +156,9 @@ public class TutorialManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Hides every panel that might be open, then moves one step forward. After a Preview, this
-	/// triggers the matching Action.
+	/// Hides every panel that might be open, then moves one step forward, past the Action, to the
+	/// next Preview. From the overtime panel on (step 9), each panel's own step starts the next
+	/// one, so the step is kept.
 	/// </summary>
 	public void SkipTutorialStep()
 	{
@@ -166,7 +167,10 @@ public class TutorialManager : MonoBehaviour {
 		TutorailStepBombPanel.gameObject.SetActive(false);
 		TutorailStepAbilityPanel.gameObject.SetActive(false);
 		TutorailExperiencePanel.gameObject.SetActive(false);
-		Reg.Instance.TutorialStep++;
+		if( Reg.Instance.TutorialStep < 9 )
+		{
+			Reg.Instance.TutorialStep++;
+		}
 		TryStartTutorialStep();
 	}
 

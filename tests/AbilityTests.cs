@@ -171,6 +171,23 @@ public class AbilityTests
     }
 
     [Theory]
+    [InlineData(2)]
+    [InlineData(5)]
+    public void CupcakeAndChickenCatsEndTheirAbilityWhenNoBallCanBeConverted(int ballTypeId)
+    {
+        using (var game = new Game(debug: true))
+        {
+            ToRound(game, ballTypeId);
+            // Stands for a board whose balls are all still in the spawn area.
+            foreach (GameBall ball in Balls()) ball.SetHasLeftSpawnArea(false);
+            Reg.Instance.ForceLowAbilityScoreRequirement = true;
+            game.Run("click Button_CharacterAbility.ButtonAbilityActivated", "wait 4");
+            Assert.False(Reg.Instance.FeverModeActive);
+            Assert.False(Reg.Instance.GameCutscene);
+        }
+    }
+
+    [Theory]
     [InlineData(9, 4)]
     [InlineData(10, 7)]
     [InlineData(19, 7)]

@@ -50,9 +50,10 @@ public class InterfaceTests
             Assert.False(Reg.Instance.GameRunning);
             float time = Reg.Instance.CurrentTime, angle = rays.eulerAngles.z;
             game.Run("wait 2");
-            // The clock and the tweens stand still.
+            // The clock, the tweens and the balls stand still.
             Assert.Equal(time, Reg.Instance.CurrentTime);
             Assert.Equal(angle, rays.eulerAngles.z);
+            Assert.All(bodies, b => Assert.Equal(Vector2.zero, b.velocity));
 
             game.Run("click Toggle_Sound.ToggleAudio false", "click Toggle_Music.ToggleMusic false");
             Assert.True(MasterAudio.MixerMuted);
@@ -177,9 +178,11 @@ public class InterfaceTests
             Assert.Equal(9, Reg.Instance.TutorialStep);
             Assert.True(Shown("TutorailStepOvertime"));
 
-            game.Run("click TutorialManager.TryStartTutorialStep");
+            // Skipping the overtime panel goes on as its own button does.
+            game.Run("click TutorialManager.SkipTutorialStep");
             Assert.Equal(11, Reg.Instance.TutorialStep);
             Assert.True(Shown("TutorailExperiencePanel"));
+            Assert.False(Shown("TutorailStepOvertime"));
             game.Run("click TutorialManager.TryStartTutorialStep");
             Assert.Equal(13, Reg.Instance.TutorialStep);
             Assert.True(Shown("TutorialFinalPanel"));
@@ -253,6 +256,12 @@ public class InterfaceTests
             Assert.NotEqual(raysAlpha, rays.GetComponent<SpriteRenderer>().color.a);
             Assert.InRange(rays.GetComponent<SpriteRenderer>().color.a, 0.3f, 0.8f);
             Assert.NotEqual(rockingAngle, rocking.eulerAngles.z);
+            // Hidden and shown again, the rays keep their speed: a quarter turn a second.
+            rays.gameObject.SetActive(false);
+            rays.gameObject.SetActive(true);
+            raysAngle = rays.eulerAngles.z;
+            game.Run("wait 0.5");
+            Assert.Equal(45f, (rays.eulerAngles.z - raysAngle + 360) % 360, 1);
 
             // The title's outline and its own underlay material, the shared one left alone.
             var title = Named("GameTitleText").GetComponent<TMPro.TextMeshProUGUI>();

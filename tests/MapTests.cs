@@ -195,7 +195,8 @@ public class MapTests
             PlayRoundBackToMap(game, 150000);
             map = CharacterMapManager.Instance;
             Assert.True(map.HighScorePanel.gameObject.activeInHierarchy);
-            Assert.Equal("150,000", map.HighScoreText.text);
+            // Beam Cat's level bonus (2% at level 1) counts in the best score.
+            Assert.Equal("153,000", map.HighScoreText.text);
             Assert.False(Reg.Instance.PlayerHasBeenAskedToRateGame);
 
             game.Run("click CharacterMapManager.ButtonHideHighScorePanel", "wait 1");
@@ -207,7 +208,7 @@ public class MapTests
                 "click CharacterMapManager.ButtonOpenCurrentScorePanel", "wait 1");
             Assert.Contains(game.Lines, l => l.StartsWith("url market://details?id="));
             Assert.False(map.RateaGameContentPanel.gameObject.activeInHierarchy);
-            Assert.Equal(new[] { "150,000", "150,000", "150,000" }, new[] { map.HighestScoreText.text, map.WeeklyHighestScoreText.text, map.LastScoreText.text });
+            Assert.Equal(new[] { "153,000", "153,000", "153,000" }, new[] { map.HighestScoreText.text, map.WeeklyHighestScoreText.text, map.LastScoreText.text });
         }
     }
 
@@ -257,8 +258,14 @@ public class MapTests
         using (var game = new Game())
         {
             game.ToMap();
+            // Stands for a player not yet signed in; each click loads the boards once.
+            typeof(GooglePlayConnection).GetProperty("State").SetValue(null, GPConnectionState.STATE_DISCONNECTED);
+            int loads = 0;
+            Action<GooglePlayResult> loaded = r => loads++;
+            GooglePlayManager.ActionLeaderboardsLoaded += loaded;
             game.Run("click Button_DisplayLeaderboard.ButtonLeaderboardClicked");
             Assert.Equal(GPConnectionState.STATE_CONNECTED, GooglePlayConnection.State);
+            Assert.Equal(1, loads);
             // A best score of 0 is not submitted.
             Assert.Equal(new[] { "show" }, game.Lines.Where(l => l.StartsWith("leaderboard ")).Select(l => l.Split(' ')[1]));
 
@@ -271,6 +278,8 @@ public class MapTests
             Assert.StartsWith("leaderboard submit ", board[0]);
             Assert.EndsWith(" 4321", board[0]);
             Assert.StartsWith("leaderboard show ", board[1]);
+            GooglePlayManager.ActionLeaderboardsLoaded -= loaded;
+            Assert.Equal(2, loads);
         }
     }
 }

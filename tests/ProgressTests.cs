@@ -49,15 +49,16 @@ public class ProgressTests
             int mark = game.Text.Length;
             PlayRoundToTimeUp(game, 150000);
 
+            // Beam Cat's level bonus: level 5 adds 10% of the score, and the records take it.
             InterfaceManager ui = InterfaceManager.Instance;
             Assert.True(ui.GameOverPanel.gameObject.activeInHierarchy);
-            Assert.Equal(150000, Reg.Instance.HighestScore);
+            Assert.Equal(165000, Reg.Instance.HighestScore);
             Assert.True(Reg.Instance.PlayerSetNewHighScore);
-            Assert.Equal(150000, Reg.Instance.LastWeekOfYearHighScore);
-            Assert.Contains(game.Text.Substring(mark).Split('\n'), l => l.StartsWith("leaderboard submit ") && l.EndsWith(" 150000"));
+            Assert.Equal(165000, Reg.Instance.LastWeekOfYearHighScore);
+            Assert.Equal(165000, Reg.Instance.LastRoundScore);
+            Assert.Contains(game.Text.Substring(mark).Split('\n'), l => l.StartsWith("leaderboard submit ") && l.EndsWith(" 165000"));
 
             game.Run("wait 10");
-            // Beam Cat's level bonus: level 5 adds 10% of the score.
             Assert.Equal("+15,000 EXTRA SCORE", ui.LevelAbilityBonusText.text);
             Assert.Equal(165000, Reg.Instance.CurrentScore);
             Assert.True(ui.PreUnlockPanel.gameObject.activeInHierarchy);
@@ -65,16 +66,16 @@ public class ProgressTests
             Assert.True(ui.PreUnlockCloseButton.gameObject.activeInHierarchy);
 
             game.Run("click InterfaceManager.ButtonPreUnlockClicked");
-            // Bonus experience: 50 x level 5 of the rolled character, plus 150 for the score.
+            // Bonus experience: 50 x level 5 of the rolled character, plus 165 for the score.
             Assert.True(ui.PostUnlockExperiencePanel.gameObject.activeInHierarchy);
             Assert.False(ui.PostUnlockCharacterPanel.gameObject.activeInHierarchy);
-            Assert.Equal("400", ui.PostUnlockExperienceAmount.text);
+            Assert.Equal("415", ui.PostUnlockExperienceAmount.text);
             Assert.Equal(16, Reg.Instance.CharacterProgression.Count);
-            Assert.Equal(1694, Saved(0).ExperienceGained);
+            Assert.Equal(1709, Saved(0).ExperienceGained);
             // The round's other characters get a tenth; the rest nothing.
             foreach (Model_Character c in DatabaseManager.Instance.GetAllCharacters().Where(c => c.BallTypeID != 0))
             {
-                Assert.Equal(Reg.Instance.UniqueBallTypesInLevel.Contains(c.BallTypeID) ? 1334 : 1294, c.ExperienceGained);
+                Assert.Equal(Reg.Instance.UniqueBallTypesInLevel.Contains(c.BallTypeID) ? 1335 : 1294, c.ExperienceGained);
             }
 
             game.Run("click InterfaceManager.ButtonPostUnlockClicked");
@@ -84,8 +85,8 @@ public class ProgressTests
 
             game.Restart();
             game.Run("wait 4");
-            Assert.Equal(150000, Reg.Instance.HighestScore);
-            Assert.Equal(150000, Reg.Instance.LastWeekOfYearHighScore);
+            Assert.Equal(165000, Reg.Instance.HighestScore);
+            Assert.Equal(165000, Reg.Instance.LastWeekOfYearHighScore);
         }
     }
 
@@ -120,8 +121,8 @@ public class ProgressTests
             Assert.Equal(500000, Reg.Instance.HighestScore);
             Assert.False(Reg.Instance.PlayerSetNewHighScore);
             Assert.DoesNotContain(game.Text.Substring(mark).Split('\n'), l => l.StartsWith("leaderboard submit"));
-            // A weekly best from another week gives way to this round's score.
-            Assert.Equal(20000, Reg.Instance.LastWeekOfYearHighScore);
+            // A weekly best from another week gives way to this round's score, with Beam Cat's 2%.
+            Assert.Equal(20400, Reg.Instance.LastWeekOfYearHighScore);
             Assert.Equal(week, Reg.Instance.LastWeekOfYearHighScoreWasRecorded);
         }
     }
@@ -260,10 +261,10 @@ public class ProgressTests
             Assert.All(roll(0), r => Assert.Equal(0, r));
             Assert.All(roll(100000000), r => Assert.Equal(5, r));
 
-            // At 100000 each tier is tried against its own threshold in hundredths of a percent:
-            // 210 mythic, 550 legendary, 1125 epic, 2250 rare, 4400 normal, out of 10001.
+            // At 100000 the tiers' shares in hundredths of a percent are 210 mythic, 550 legendary,
+            // 1125 epic, 2250 rare, 4400 normal, out of 10001; each threshold adds the rarer ones'.
             int[] rolls = roll(100000);
-            double[] expected = { 5601, 2150, 1125, 575, 340, 210 };
+            double[] expected = { 1466, 4400, 2250, 1125, 550, 210 };
             for (int tier = 0; tier <= 5; tier++)
             {
                 double share = rolls.Count(r => r == tier) / 4000.0;

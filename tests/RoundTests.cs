@@ -435,6 +435,8 @@ public class RoundTests
             Drag(game, bombLine, release: false);
             Assert.Equal(bombLine.Take(2), Reg.Instance.CurrentBallsInLine);
             game.Run("up", "wait 1");
+            // Released like any short line: it only resets.
+            Assert.Empty(Reg.Instance.CurrentBallsInLine);
             Assert.Equal(300, Reg.Instance.CurrentScore);
         }
     }
@@ -484,6 +486,13 @@ public class RoundTests
             game.Run("wait 0.2");
             // Each bomb scores its own count; the second one's comes on the combo it grew.
             Assert.Equal((1 + inFirst.Count) * 100 + (1 + inSecond.Count) * 200, Reg.Instance.CurrentScore);
+
+            // Three bombs in reach of each other: the third, set off by the first, is not set off
+            // again by the second.
+            var three = PlaceRow(game, -2.2f, 17, 17, 17);
+            int blasts = game.Lines.Count(l => l == "sound ball_explode_bomb");
+            game.Run("down " + At(PointOn(three[0]).Value), "move " + At(three[1].transform.position), "up", "wait 1");
+            Assert.Equal(blasts + 3, game.Lines.Count(l => l == "sound ball_explode_bomb"));
         }
     }
 

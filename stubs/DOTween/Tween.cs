@@ -415,12 +415,13 @@ namespace DG.Tweening
             return t;
         }
 
-        public static void Play(this Tween t)
+        public static T Play<T>(this T t) where T : Tween
         {
             if (t != null && t.owner == null && !t.killed && !t.complete)
             {
                 t.playing = true;
             }
+            return t;
         }
 
         public static void Pause(this Tween t)
