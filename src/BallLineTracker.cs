@@ -88,7 +88,7 @@ public class BallLineTracker : MonoBehaviour
                     UpdateBallCountText();
                     // A line started on a Magic ball has no colour yet. It takes the colour of the
                     // next non-Magic ball hit further down.
-                    if (gameBall.GetBallType() != (int) BallType.Magic)
+                    if (gameBall.GetBallType() != BallType.Magic)
                     {
                         _currentLineColourType = gameBall.GetBallType();
                     }
@@ -97,7 +97,7 @@ public class BallLineTracker : MonoBehaviour
         }
 
         // A line whose colour is Bomb takes no further balls, but it is still released below.
-        if (_mouseDown && Reg.Instance.CurrentBallsInLine.Count > 0 && _currentLineColourType != (int) BallType.Bomb)
+        if (_mouseDown && Reg.Instance.CurrentBallsInLine.Count > 0 && _currentLineColourType != BallType.Bomb)
         {
             RaycastHit2D hit;
 
@@ -135,13 +135,13 @@ public class BallLineTracker : MonoBehaviour
                     if (hit.collider != null)
                     {
                         GameBall gameBallHit = hit.collider.gameObject.GetComponent<GameBall>();
-                        if (gameBallHit.GetBallType() != (int)BallType.Magic && _currentLineColourType == -1)
+                        if (gameBallHit.GetBallType() != BallType.Magic && _currentLineColourType == -1)
                         {
                             _currentLineColourType = gameBallHit.GetBallType();
                         }
                         // A ball joins if it matches the line colour or is Magic. The colour is
                         // still -1 here only when every ball hit so far was Magic.
-                        if ((gameBallHit.GetBallType() == _currentLineColourType || gameBallHit.GetBallType() == (int)BallType.Magic) || _currentLineColourType == -1)
+                        if ((gameBallHit.GetBallType() == _currentLineColourType || gameBallHit.GetBallType() == BallType.Magic) || _currentLineColourType == -1)
                         {
                             // Don't allow more than one ball to be added with each frame update
                             if (gameBallHit.GetInstanceID() == newHitBall.GetInstanceID() && newHitBall.IsInteractable())
@@ -201,7 +201,7 @@ public class BallLineTracker : MonoBehaviour
                 // Each callback captures its own local, so it kills its own ball after the list is
                 // cleared below.
                 var ballRef = ball;
-                if (ball.GetBallType() == (int)BallType.Magic)
+                if (ball.GetBallType() == BallType.Magic)
                 {
                     magicBallsInLine++;
                 }
@@ -246,7 +246,7 @@ public class BallLineTracker : MonoBehaviour
             }
             if (Reg.Instance.Tutorial_Enabled && Reg.Instance.TutorialStep == 3)
             {
-                if (Reg.Instance.CurrentBallsInLine.Any(q => q.GetBallType() == (int)BallType.Magic))
+                if (Reg.Instance.CurrentBallsInLine.Any(q => q.GetBallType() == BallType.Magic))
                 {
                     killSequence.AppendInterval(1.5f);
                     killSequence.AppendCallback(() => TutorialManager.Instance.TryEndTutorialStep(4));
@@ -342,7 +342,7 @@ public class BallLineTracker : MonoBehaviour
 
             // A line cut back to a lone Magic ball has no colour again, so any colour may follow.
             if (Reg.Instance.CurrentBallsInLine.Count == 1 &&
-                Reg.Instance.CurrentBallsInLine.FirstOrDefault().GetBallType() == (int) BallType.Magic)
+                Reg.Instance.CurrentBallsInLine.FirstOrDefault().GetBallType() == BallType.Magic)
             {
                 _currentLineColourType = -1;
             }

@@ -83,7 +83,7 @@ public class BallSpawner : MonoBehaviour
                 var characterRandom = allBallsToCreate.FirstOrDefault();
                 // The large ball takes the first ball's type. If that ball is a Bomb, this wave
                 // has no large ball.
-                if (characterRandom.BallTypeID != (int) BallType.Bomb)
+                if (characterRandom.BallTypeID != BallType.Bomb)
                 {
                     // The int Range gives 0 to 3, so each bound is 0 to 1.2 and both are rolled
                     // apart. For example, the bounds might be -0.8 and 0.4.
@@ -150,19 +150,19 @@ public class BallSpawner : MonoBehaviour
             if (generateBombBallRandom)
             {
                 // Exception of only generating max 2 bombs in level, else take color type from above.
-                var bombCount = Reg.Instance.CachedAllBallInLevel.Count(q => q == (int)BallType.Bomb);
+                var bombCount = Reg.Instance.CachedAllBallInLevel.Count(q => q == BallType.Bomb);
                 // Force bomb generation only if under threshold
                 if (bombCount < 2 && Reg.Instance.BallBombsEnabled)
                 {
-                    ballRandomType = (int) BallType.Bomb;
+                    ballRandomType = BallType.Bomb;
                 }
             }
 
             // Exception from generating balls of the same type in the same wave. 25% chance that this happens.
-            if (newBallGroup.Count > 0 && ballRandomType != (int) BallType.Bomb && ballRandomType != (int) BallType.Magic && Reg.Instance.GameInOvertime == false)
+            if (newBallGroup.Count > 0 && ballRandomType != BallType.Bomb && ballRandomType != BallType.Magic && Reg.Instance.GameInOvertime == false)
             {
                 var lastGeneratedBallType = newBallGroup.Last().BallTypeID;
-                if (lastGeneratedBallType != (int) BallType.Bomb)
+                if (lastGeneratedBallType != BallType.Bomb)
                 {
                     var generateSameAsPrevious = UnityHelper.RollRandomChance(25);
                     if (generateSameAsPrevious)
@@ -219,7 +219,7 @@ public class BallSpawner : MonoBehaviour
             return;
         var magicBall = ObjectPooler.Instance.GetPooledObject(Constants.Pooling.GameBall.ToString());
         magicBall.gameObject.SetActive(true);
-        magicBall.GetComponent<GameBall>().SetBallType((int)BallType.Magic);
+        magicBall.GetComponent<GameBall>().SetBallType(BallType.Magic);
         magicBall.GetComponent<GameBall>().SetInteractable(true);
         magicBall.transform.position = position;
     }

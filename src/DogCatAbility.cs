@@ -60,8 +60,8 @@ public class DogCatAbility : BaseAbilityScript
         var allBallInLevel = Reg.Instance.CachedAllBallInLevel;
 
         allBallInLevel.RemoveAll(q => q == 10);
-        allBallInLevel.RemoveAll(q => q == 16);
-        allBallInLevel.RemoveAll(q => q == 17);
+        allBallInLevel.RemoveAll(q => q == BallType.Magic);
+        allBallInLevel.RemoveAll(q => q == BallType.Bomb);
 
         var groupBallTypes = allBallInLevel.GroupBy(i => i);
 

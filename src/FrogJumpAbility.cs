@@ -61,10 +61,10 @@ public class FrogJumpAbility : BaseAbilityScript
 
     private void ConvertRandomBall()
     {
-        // Types 16 and 17 are excluded as candidates, and so are balls already converted to 4.
+        // Magic balls and bombs are excluded as candidates, and so are balls already converted to 4.
         _allBalls =
             GameObject.FindGameObjectsWithTag("GameBall").Where(q => q.GetComponent<GameBall>().IsInteractable(true) &&
-                                                                             q.GetComponent<GameBall>().GetBallType() != 16 && q.GetComponent<GameBall>().GetBallType() != 17
+                                                                             q.GetComponent<GameBall>().GetBallType() != BallType.Magic && q.GetComponent<GameBall>().GetBallType() != BallType.Bomb
                                                                              && q.GetComponent<GameBall>().GetBallType() != 4)
                 .ToList();
         GameObject highestBall = null;

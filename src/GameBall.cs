@@ -5,8 +5,8 @@ using System.Linq;
 using DG.Tweening;
 
 /// <summary>
-/// One ball: type, selection visuals, spawn-area state, death and bomb chains. Type 16 grants extra
-/// time, 17 is a bomb.
+/// One ball: type, selection visuals, spawn-area state, death and bomb chains. A magic ball grants
+/// extra time.
 /// </summary>
 public class GameBall : MonoBehaviour
 {
@@ -118,9 +118,9 @@ public class GameBall : MonoBehaviour
     public void SetBallType(int ballType, int spriteIndex)
     {
         _ballType = ballType;
-        if (_ballType == 16)
+        if (_ballType == BallType.Magic)
         {
-            // Type 16 counts as already out of the spawn area, so it is usable without the
+            // A magic ball counts as already out of the spawn area, so it is usable without the
             // trigger.
             _leftSpawnArea = true;
             _effectMagicBallSparkles.gameObject.SetActive(true);
@@ -198,7 +198,7 @@ public class GameBall : MonoBehaviour
         }
         
         // Show time text
-        if ((_ballType == 16 && !Reg.Instance.GameInOvertime) || forceExtraTime)
+        if ((_ballType == BallType.Magic && !Reg.Instance.GameInOvertime) || forceExtraTime)
         {
             var timeText = ObjectPooler.Instance.GetPooledObject("TextExtraTime");
             timeText.transform.position = new Vector3(transform.position.x, transform.position.y + 0.1f);
@@ -232,7 +232,7 @@ public class GameBall : MonoBehaviour
     public void OnInputClick(int positionInLine)
     {
         // Bombs open the aiming overlay and are not added to the line.
-        if (_ballType == 17)
+        if (_ballType == BallType.Bomb)
         {
             var bombOverlay = ObjectPooler.Instance.GetPooledObject("BallBombAimingOverlay");
             bombOverlay.gameObject.SetActive(true);
@@ -324,7 +324,7 @@ public class GameBall : MonoBehaviour
             {
                 var currentBall = hit.GetComponent<GameBall>();
                 // Bombs are skipped here and handled by the delayed chain below.
-                if (currentBall.GetBallType() != 17
+                if (currentBall.GetBallType() != BallType.Bomb
                     && currentBall.IsInteractable())
                 {
                     numberOfBallsDestroyed++;
@@ -345,7 +345,7 @@ public class GameBall : MonoBehaviour
             if (hit.CompareTag("GameBall"))
             {
                 var script = hit.GetComponent<GameBall>();
-                if (script.GetBallType() == 17 && script.IsInteractable())
+                if (script.GetBallType() == BallType.Bomb && script.IsInteractable())
                 {
                     // Each chained bomb fires 0.1 s after the previous one, with the gaps growing
                     // in this sequence.
@@ -354,7 +354,7 @@ public class GameBall : MonoBehaviour
                     {
                         // An earlier bomb of the chain may have set this one off already, and
                         // the pool may have made it another ball since.
-                        if (script.GetBallType() == 17 && script.IsInteractable())
+                        if (script.GetBallType() == BallType.Bomb && script.IsInteractable())
                         {
                             script.ExplodeBombBall(script.transform.position);
                         }

@@ -251,10 +251,10 @@ public class TutorialManager : MonoBehaviour {
 			GameObject ballPref = GameManager.Instance.CreateGameBallObject( new Vector3(x, BallSpawnPoint.transform.position.y + y, transform.position.z), 0,0);
 			ballPref.gameObject.SetActive(true);
 			
-			// Only the third ball is converted to type 17.
+			// Only the third ball is converted to a bomb.
 			if( i == 2 )
 			{
-				ballPref.GetComponent<GameBall>().SetBallType(17); 
+				ballPref.GetComponent<GameBall>().SetBallType(BallType.Bomb); 
 			}
 			// These balls are created directly rather than through a wave, so the ball count is
 			// kept in step here by hand.
