@@ -220,7 +220,7 @@ public class BallLineTracker : MonoBehaviour
             {
                 // Bonus seconds are the coloured count times the magic count. For example, 4
                 // coloured and 2 magic balls give 8 seconds.
-                var numberOfSeconds = (int)(currentBalls * magicBallsInLine);
+                var numberOfSeconds = currentBalls * magicBallsInLine;
                 Messenger.Broadcast(Constants.Messages.Level_GameTime_Added.ToString(),
                     new GenericMessage { IntValue = numberOfSeconds });
             }

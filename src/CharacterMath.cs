@@ -146,7 +146,7 @@ public class CharacterMath {
 	public int GetExperienceFromGameScore( int score )
 	{
 		// For example, a score of 12345 gives 12 experience.
-		return (int)score/ 1000; // Just using this to scale bigger numbers.
+		return score/ 1000; // Just using this to scale bigger numbers.
 	}
 
 
@@ -263,8 +263,7 @@ public class CharacterMath {
 		{
 			int level = GetLevelFromExperience(Reg.Instance.CurrentCharacter.ExperienceGained);
 			// Adds level × 2 percent of the current score. At level 5, that is 10%.
-			int percentage = Mathf.RoundToInt(UnityHelper.GetPercentageOfNumber(Reg.Instance.CurrentScore,level*2));
-			return percentage;
+			return Mathf.RoundToInt(UnityHelper.GetPercentageOfNumber(Reg.Instance.CurrentScore,level*2));
 		}
 		
 		else 

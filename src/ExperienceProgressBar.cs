@@ -32,16 +32,14 @@ public class ExperienceProgressBar : MonoBehaviour {
     }
 
     public void SetExperienceLevel(Model_Character character, int newExperienceAdded) {
-        var additionExperience = newExperienceAdded;
         // The starting level and fill come from experience minus the added amount.
-        var originalLevel = _characterMath.GetLevelFromExperience(character.ExperienceGained - additionExperience);
+        var originalLevel = _characterMath.GetLevelFromExperience(character.ExperienceGained - newExperienceAdded);
 
         if (character.IsUnlocked) {
-            var currentPercentage = _characterMath.GetPercentageOfCurrentLevelProgress(character.ExperienceGained - additionExperience);
+            var currentPercentage = _characterMath.GetPercentageOfCurrentLevelProgress(character.ExperienceGained - newExperienceAdded);
             _unitySlider.valueCurrent = currentPercentage;
 
-            var targetPercentage = 0;
-            targetPercentage = _characterMath.GetPercentageOfCurrentLevelProgress(character.ExperienceGained);
+            var targetPercentage = _characterMath.GetPercentageOfCurrentLevelProgress(character.ExperienceGained);
 
             var targetLevel = _characterMath.GetLevelFromExperience(character.ExperienceGained);
             var numberOfLevelsToIncrease = targetLevel - originalLevel;

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using UnityEngine;
-using System.Runtime.InteropServices.ComTypes;
 
 public class FadeInOutEffect : MonoBehaviour
 {

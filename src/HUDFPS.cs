@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
 using UnityEngine;
-using System.Runtime.InteropServices.ComTypes;
 
 public class HUDFPS : MonoBehaviour
 {
@@ -35,8 +34,7 @@ public class HUDFPS : MonoBehaviour
             // The mean of per-frame fps over the interval; for example 30 frames summing 1800
             // gives 60.00 FPS.
             float fps = accum / frames;
-            string format = System.String.Format("{0:F2} FPS", fps);
-            text = format;
+            text = System.String.Format("{0:F2} FPS", fps);
 
             timeleft = updateInterval;
             accum = 0.0F;

@@ -733,8 +733,6 @@ public class InterfaceManager : MonoBehaviour
 		// This needs to be performed early on in case an add comes into play
 		Reg.Instance.Save();
 
-		Vector2 positionSlightlyBelowCharacterUnlockPanel = CharacterUnlockPanel.transform.position;
-		
 		PreUnlockPanel.gameObject.SetActive(false);
 
 		if (_rewardIsBonusExperience)

@@ -78,7 +78,7 @@ public class ObjectPooler : MonoBehaviour
 	{
 		// The group must already have been added, or thisList is null and the loop below throws.
 		List<GameObject> thisList = (from q in _pooledObjects
-		                             where q.Key == objectPoolGroupName.ToString( )
+		                             where q.Key == objectPoolGroupName
 		                             select q.Value).FirstOrDefault( );
 
 		foreach ( GameObject go in thisList )
