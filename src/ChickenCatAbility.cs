@@ -78,15 +78,15 @@ public class ChickenCatAbility : BaseAbilityScript
                 effect.transform.position = ball.transform.position;
                 effect.gameObject.SetActive(true);
 
-                var s = DOTween.Sequence();
+                var punchSequence = DOTween.Sequence();
 
-                s.Append(effect.transform.DOPunchRotation(new Vector3(0f, 0f, -40f), 1f, 2, 1f));
-                s.Append(effect.transform.DOPunchRotation(new Vector3(0f, 0f, 40f), 1f, 2, 1f));
+                punchSequence.Append(effect.transform.DOPunchRotation(new Vector3(0f, 0f, -40f), 1f, 2, 1f));
+                punchSequence.Append(effect.transform.DOPunchRotation(new Vector3(0f, 0f, 40f), 1f, 2, 1f));
 
                 // Each punch sequence is two one-second punches, so four loops run for about 8
                 // seconds, well past the 1.2 second finish below.
-                s.SetLoops(4);
-                s.Play();
+                punchSequence.SetLoops(4);
+                punchSequence.Play();
             }
         }
         MasterAudio.PlaySound("character_ability_cupcakeCat");

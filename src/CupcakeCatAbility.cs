@@ -71,13 +71,13 @@ public class CupcakeCatAbility : BaseAbilityScript
                 effect.transform.position = ball.transform.position;
                 effect.gameObject.SetActive(true);
 
-                var s = DOTween.Sequence();
+                var punchSequence = DOTween.Sequence();
 
-                s.Append(effect.transform.DOPunchRotation(new Vector3(0f, 0f, -40f), 1f, 2, 1f));
-                s.Append(effect.transform.DOPunchRotation(new Vector3(0f, 0f, 40f), 1f, 2, 1f));
+                punchSequence.Append(effect.transform.DOPunchRotation(new Vector3(0f, 0f, -40f), 1f, 2, 1f));
+                punchSequence.Append(effect.transform.DOPunchRotation(new Vector3(0f, 0f, 40f), 1f, 2, 1f));
 
-                s.SetLoops(4);
-                s.Play();
+                punchSequence.SetLoops(4);
+                punchSequence.Play();
             }
         }
         MasterAudio.PlaySound("character_ability_cupcakeCat");

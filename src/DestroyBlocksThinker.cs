@@ -74,7 +74,7 @@ public class DestroyBlocksThinker : MonoBehaviour
         }
     }
 
-    public void SimulateFingerDraggin(bool onlyRegularBalls = false)
+    public void SimulateFingerDragging(bool onlyRegularBalls = false)
     {
         foreach (var ballInstance in _objectsHitByThinker)
         {

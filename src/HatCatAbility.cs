@@ -15,7 +15,7 @@ public class HatCatAbility : BaseAbilityScript
     /// <summary>
     /// Upper bound for the roll count. Tiers set 5, 8 or 12.
     /// </summary>
-    private int _maxTimRoll = 1;
+    private int _maxTimeRoll = 1;
     private TextMeshPro _timeText;
 
     #endregion
@@ -37,15 +37,15 @@ public class HatCatAbility : BaseAbilityScript
 
         if (_currentLevel == 1)
         {
-            _maxTimRoll = 5;
+            _maxTimeRoll = 5;
         }
         else if (_currentLevel == 2)
         {
-            _maxTimRoll = 8;
+            _maxTimeRoll = 8;
         }
         else if (_currentLevel == 3)
         {
-            _maxTimRoll = 12;
+            _maxTimeRoll = 12;
         }
     }
 
@@ -71,9 +71,9 @@ public class HatCatAbility : BaseAbilityScript
         var sequence = DOTween.Sequence();
         sequence.AppendInterval(.2f);
 
-        // Between 2 and _maxTimRoll attempts, each with a 50% chance to add one second, so the
-        // bonus ranges from +1 up to +(1 + _maxTimRoll).
-        var rolls = UnityHelper.RandomRollInclusive(2, _maxTimRoll);
+        // Between 2 and _maxTimeRoll attempts, each with a 50% chance to add one second, so the
+        // bonus ranges from +1 up to +(1 + _maxTimeRoll).
+        var rolls = UnityHelper.RandomRollInclusive(2, _maxTimeRoll);
         for (var i = 0; i < rolls; i++)
         {
             if (UnityHelper.RollRandomChance(50))

@@ -63,10 +63,10 @@ public class NinjaCatAbility : BaseAbilityScript
         var effect = ObjectPooler.Instance.GetPooledObject("Effect_Ability_NinjaAttack");
         effect.transform.position = new UnityEngine.Vector3(0, 0, 1);
         effect.transform.localScale = new UnityEngine.Vector3(currentScale, currentScale, 1);
-        var dst = effect.gameObject.GetComponent<DestroyBlocksThinker>();
+        var thinker = effect.gameObject.GetComponent<DestroyBlocksThinker>();
         // With tracking off, the thinker only collects balls while the effect is active, and the
         // sequence drags them later.
-        dst.AutoTrackBalls = false;
+        thinker.AutoTrackBalls = false;
 
         var abilitySequence = DOTween.Sequence();
         abilitySequence.AppendCallback(() =>
@@ -79,14 +79,14 @@ public class NinjaCatAbility : BaseAbilityScript
         abilitySequence.AppendCallback(() =>
         {
             // True skips eggs and large balls.
-            dst.SimulateFingerDraggin(true);
+            thinker.SimulateFingerDragging(true);
 
         });
         abilitySequence.AppendInterval(0.3f);
         abilitySequence.AppendCallback(() =>
         {
             //Trigger Collisions
-            dst.RunCollision();
+            thinker.RunCollision();
 
             effect.gameObject.SetActive(false);
 

@@ -65,8 +65,8 @@ public class SabretoothAbility : BaseAbilityScript
         var effect = ObjectPooler.Instance.GetPooledObject("Effect_Ability_BiteAttack");
         effect.transform.position = new UnityEngine.Vector3(0, 0, 1);
         effect.transform.localScale = new UnityEngine.Vector3(currentScale, currentScale, 1);
-        var dst = effect.gameObject.GetComponent<DestroyBlocksThinker>();
-        dst.AutoTrackBalls = false;
+        var thinker = effect.gameObject.GetComponent<DestroyBlocksThinker>();
+        thinker.AutoTrackBalls = false;
         // Activated before the sequence starts, so collection begins during the 0.3-second wait.
         effect.gameObject.SetActive(true);
 
@@ -76,13 +76,13 @@ public class SabretoothAbility : BaseAbilityScript
         abilitySequence.AppendInterval(0.3f);
         abilitySequence.AppendCallback(() =>
         {
-            dst.SimulateFingerDraggin();
+            thinker.SimulateFingerDragging();
         });
         abilitySequence.AppendInterval(0.3f);
         abilitySequence.AppendCallback(() =>
         {
             //Trigger Collisions
-            dst.RunCollision();
+            thinker.RunCollision();
 
             effect.gameObject.SetActive(false);
 

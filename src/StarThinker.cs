@@ -124,9 +124,9 @@ public class StarThinker : UnityEngine.MonoBehaviour
 
     #region Public
     /// <summary>
-    /// Despite its name, this sets the explosion radius used for taps.
+    /// Sets the explosion radius used for taps.
     /// </summary>
-    public void SetComboToIncrease(float size)
+    public void SetExplosionSize(float size)
     {
         _explosionSize = size;
     }

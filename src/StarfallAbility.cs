@@ -91,7 +91,7 @@ public class StarfallAbility : BaseAbilityScript
         var starSpawn = ObjectPooler.Instance.GetPooledObject("Effect_Ability_Starfall");
         starSpawn.transform.position = _starfallSpawnPoint;
         var thinker = starSpawn.gameObject.GetComponent<StarThinker>();
-        thinker.SetComboToIncrease(_explosionSize);
+        thinker.SetExplosionSize(_explosionSize);
         starSpawn.gameObject.SetActive(true);
     }
     #endregion

@@ -248,13 +248,13 @@ public class TutorialManager : MonoBehaviour {
 			float x = Random.Range( -(i*0.4f), (i*0.4f) );
 			float y = Random.Range( 0f, (i*0.4f) );
 
-			GameObject ballPref = GameManager.Instance.CreateGameBallObject( new Vector3(x, BallSpawnPoint.transform.position.y + y, transform.position.z), 0,0);
-			ballPref.gameObject.SetActive(true);
+			GameObject ball = GameManager.Instance.CreateGameBallObject( new Vector3(x, BallSpawnPoint.transform.position.y + y, transform.position.z), 0,0);
+			ball.gameObject.SetActive(true);
 			
 			// Only the third ball is converted to a bomb.
 			if( i == 2 )
 			{
-				ballPref.GetComponent<GameBall>().SetBallType(BallType.Bomb); 
+				ball.GetComponent<GameBall>().SetBallType(BallType.Bomb); 
 			}
 			// These balls are created directly rather than through a wave, so the ball count is
 			// kept in step here by hand.
