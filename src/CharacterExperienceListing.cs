@@ -20,10 +20,10 @@ public class CharacterExperienceListing : MonoBehaviour {
 
         // The current character gets the full experience and a green row; every other character is
         // shown a tenth, using integer division, so 25 becomes 2.
-        var x = newExperienceAdded;
+        var experienceShown = newExperienceAdded;
 
         if (character.CharacterSaveFileKey != Reg.Instance.CurrentCharacterID) {
-            x = newExperienceAdded/10;
+            experienceShown = newExperienceAdded/10;
         }
         else {
             Background.color = UnityHelper.ConvertHexToColor("DDFFDDFF");
@@ -35,7 +35,7 @@ public class CharacterExperienceListing : MonoBehaviour {
         
         if (character.IsUnlocked) {
             NotUnlockedFolder.gameObject.SetActive(false);
-            ExperienceProgressBar.SetExperienceLevel(character, x);
+            ExperienceProgressBar.SetExperienceLevel(character, experienceShown);
             this.CurrentLevelTransform.gameObject.SetActive(true);
         }else {           
             this.ExperienceProgressBar.gameObject.SetActive(false);

@@ -112,25 +112,25 @@ public class CharacterMath {
 	/// <summary>
 	/// Values below 1 fall through to "GOOD".
 	/// </summary>
-	public string GetUnlockBoostTypeFromScore( int type )
+	public string GetUnlockBoostTextFromInt( int unlockBoost )
 	{
-		if( type == 1 )
+		if( unlockBoost == 1 )
 		{
 			return "GOOD";
 		}
-		else if( type == 2 )
+		else if( unlockBoost == 2 )
 		{
 			return "VERY GOOD";
 		}
-		else if( type == 3 )
+		else if( unlockBoost == 3 )
 		{
 			return "GREAT";
 		}
-		else if( type == 4 )
+		else if( unlockBoost == 4 )
 		{
 			return "AMAZING";
 		}
-		else if( type >= 5 )
+		else if( unlockBoost >= 5 )
 		{
 			return "INCREDIBLE";
 		}
@@ -282,9 +282,9 @@ public class CharacterMath {
 		if( Reg.Instance.CurrentCharacter.LevelBonusType == 2 )
 		{
 			
-			int chance = GetLevelFromExperience(Reg.Instance.CurrentCharacter.ExperienceGained);
+			int level = GetLevelFromExperience(Reg.Instance.CurrentCharacter.ExperienceGained);
 			// For example, level 20 gives 7. Anything that rounds to 0 is raised to 1.
-			int largeChance = Mathf.RoundToInt(0.35f*chance);
+			int largeChance = Mathf.RoundToInt(0.35f*level);
 			if(largeChance <=0)
 			{
 				largeChance =1;
@@ -308,9 +308,9 @@ public class CharacterMath {
 		
 		if( Reg.Instance.CurrentCharacter.LevelBonusType == 3)
 		{
-			int chance = GetLevelFromExperience(Reg.Instance.CurrentCharacter.ExperienceGained);
+			int level = GetLevelFromExperience(Reg.Instance.CurrentCharacter.ExperienceGained);
 			// For example, level 20 gives 3, and level 3 gives 0.45, which is raised to 1.
-			int bombChance = Mathf.RoundToInt(0.15f*chance);
+			int bombChance = Mathf.RoundToInt(0.15f*level);
 			if(bombChance <= 0)
 			{
 				bombChance = 1;

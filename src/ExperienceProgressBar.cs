@@ -15,12 +15,12 @@ public class ExperienceProgressBar : MonoBehaviour {
     public string AppendLvlText;
 
     private CharacterMath _characterMath;
-    private EnergyBar _unitySlider;
+    private EnergyBar _energyBar;
 
   
     private void Awake() {
         this._characterMath = new CharacterMath();
-        this._unitySlider = GetComponent<EnergyBar>();
+        this._energyBar = GetComponent<EnergyBar>();
     }
 
     private void Start()
@@ -37,7 +37,7 @@ public class ExperienceProgressBar : MonoBehaviour {
 
         if (character.IsUnlocked) {
             var currentPercentage = _characterMath.GetPercentageOfCurrentLevelProgress(character.ExperienceGained - newExperienceAdded);
-            _unitySlider.valueCurrent = currentPercentage;
+            _energyBar.valueCurrent = currentPercentage;
 
             var targetPercentage = _characterMath.GetPercentageOfCurrentLevelProgress(character.ExperienceGained);
 
@@ -52,20 +52,20 @@ public class ExperienceProgressBar : MonoBehaviour {
             for(var i = 0; i < numberOfLevelsToIncrease; i++) {
                 var increment = i;
 
-                sequence.Append(DOTween.To(() => { return _unitySlider.valueCurrent; }, x => _unitySlider.valueCurrent = x, 100, 0.5f));
+                sequence.Append(DOTween.To(() => { return _energyBar.valueCurrent; }, x => _energyBar.valueCurrent = x, 100, 0.5f));
                 sequence.AppendCallback(() => {
                     this.CurrentLevelText.text = AppendLvlText + (originalLevel + (increment+1)) + "/30";
                     // Only the last level-up text stays visible; earlier ones hide when their rise
                     // ends.
                     CreateLevelupText(increment == numberOfLevelsToIncrease - 1);
-                    _unitySlider.valueCurrent = 0;
+                    _energyBar.valueCurrent = 0;
                 });
                 sequence.AppendInterval(0.2f);
             }
       
             // The label shows the level out of a fixed 30.
             sequence.AppendCallback(() => this.CurrentLevelText.text = AppendLvlText + targetLevel + "/30");
-            sequence.Append(DOTween.To(() => { return _unitySlider.valueCurrent; }, x => _unitySlider.valueCurrent = x, targetPercentage, 1f));
+            sequence.Append(DOTween.To(() => { return _energyBar.valueCurrent; }, x => _energyBar.valueCurrent = x, targetPercentage, 1f));
 
             sequence.Play();
         }

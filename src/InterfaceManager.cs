@@ -156,7 +156,7 @@ public class InterfaceManager : MonoBehaviour
 	#region PRIVATE STRUCTURE ATTRIBUTES
 	// COROUTINES
 	private Sequence						_runOvertimeSequence;				// The coroutine responsible for handling the play field during overtime
-	private SafeCoroutine					_waitAndReduceOvertimeTimer;		// The actual coroutine responsible for managing the screens time and looping
+	private SafeCoroutine					_waitAndCheckIfOvertime;			// The coroutine that checks whether the overtime combo is still running
 
 	private Camera							_mainCamera;
 	private Camera							_uiCamera;
@@ -384,7 +384,7 @@ public class InterfaceManager : MonoBehaviour
         textExplodedCount.fontSize = 0.4f;
         textExplodedCount.color = new Color(1f, 1f, 1f, 1f);
 
-		Vector2 combinePoints =	UnityHelper.GetWorldPostionFromCanvas(_uiCamera, _mainCamera, CurrentScoreText.transform);
+		Vector2 combinePoints =	UnityHelper.GetWorldPositionFromCanvas(_uiCamera, _mainCamera, CurrentScoreText.transform);
 
 		Sequence sequenceBallExplodeCount = DOTween.Sequence();
         sequenceBallExplodeCount.AppendInterval(0.4f);
@@ -499,7 +499,7 @@ public class InterfaceManager : MonoBehaviour
 		Reg.Instance.GameCutscene = false;
 
 		List<Model_Character> allCharacters = DatabaseManager.Instance.GetAllCharacters(true, false);
-		List<Model_Rarity> allRiarities = DatabaseManager.Instance.GetAllRarities();
+		List<Model_Rarity> allRarities = DatabaseManager.Instance.GetAllRarities();
 		Model_Character mainCharacter = allCharacters.FirstOrDefault(q => q.CharacterSaveFileKey == Reg.Instance.CurrentCharacterID);
 
 		// Grant experience for score earned
@@ -544,7 +544,7 @@ public class InterfaceManager : MonoBehaviour
 		{
 			// The rarity's TypeID is used directly as an index into PostUnlockCharacterRarity, so
 			// the array has to be ordered and sized by TypeID.
-			PostUnlockCharacterRarity[allRiarities.FirstOrDefault(q => q.TypeID == rarityUnlockType).TypeID].gameObject.SetActive(true);
+			PostUnlockCharacterRarity[allRarities.FirstOrDefault(q => q.TypeID == rarityUnlockType).TypeID].gameObject.SetActive(true);
 			PostUnlockCharacterImage.SetSprite("BallTilemap_Selected_" + newCharacter.BallSpriteIndex);
 			PostUnlockCharacterName.text = newCharacter.Name;
 			PostUnlockCharacterDescription.text = _characterMath.GetAbilityDescriptionFromLevel(newCharacter);
@@ -604,11 +604,11 @@ public class InterfaceManager : MonoBehaviour
 		// 0.4.
 		for (int i = 0; i < unlockBoost; i++)
 		{
-			int i1 = i;
+			int boostStep = i;
 
 			gameOverSequence.AppendCallback(() =>
 			{
-				PreUnlockRewardQuality.text = _characterMath.GetUnlockBoostTypeFromScore(i1 + 1);
+				PreUnlockRewardQuality.text = _characterMath.GetUnlockBoostTextFromInt(boostStep + 1);
 			});
 
 			gameOverSequence.Append(PreUnlockRewardQuality.DOFontSize(orgBoostFontSize + (0.4f * i), 0.4f));
@@ -632,18 +632,18 @@ public class InterfaceManager : MonoBehaviour
 		// it starts is 3 seconds, or 5.5 seconds when the level-bonus animation plays, so the
 		// count lines up with the gift box animation.
 		float newReducedScore = Reg.Instance.CurrentScore;
-		float counterDurration = 2.5f;
+		float counterDuration = 2.5f;
 
 		if (addDelayForProgress == true)
 		{
-			counterDurration = 5;
+			counterDuration = 5;
 		}
 
-		counterDurration += 0.5f;
+		counterDuration += 0.5f;
 
 		// Slowly count down the users score to initalize progression
 		DOTween.To(()					=>	newReducedScore, x					=> newReducedScore = x, 0, ((unlockBoost * 0.8f)))
-		.SetDelay(counterDurration)
+		.SetDelay(counterDuration)
 		.OnUpdate(() =>
 		{
 			ReduceScoreAndCreateParticle(Mathf.RoundToInt(newReducedScore));
@@ -761,12 +761,12 @@ public class InterfaceManager : MonoBehaviour
 		{
 			if (Reg.Instance.UniqueBallTypesInLevel.Contains(character.BallTypeID) == true)
 			{
-				Transform bl = Instantiate(CharacterExperienceListingPrefab, Vector3.zero, Quaternion.identity) as Transform;
-				bl.gameObject.SetActive(true);
-				bl.parent = CharacterExperienceListingsFolder;
-				bl.localScale = new Vector3(1, 1, 1);
+				Transform listingTransform = Instantiate(CharacterExperienceListingPrefab, Vector3.zero, Quaternion.identity) as Transform;
+				listingTransform.gameObject.SetActive(true);
+				listingTransform.parent = CharacterExperienceListingsFolder;
+				listingTransform.localScale = new Vector3(1, 1, 1);
 
-				CharacterExperienceListing experienceListing = bl.GetComponent<CharacterExperienceListing>();
+				CharacterExperienceListing experienceListing = listingTransform.GetComponent<CharacterExperienceListing>();
 				experienceListing.SetCharacterToList(character, _experienceAddedToMainCharacter);
 			}
 		}
@@ -1358,7 +1358,7 @@ public class InterfaceManager : MonoBehaviour
 		if (Reg.Instance.CurrentComboCounter > 0 && Reg.Instance.GameInOvertime == true)
 		{
 			// Still in the combo, keep checking
-			_waitAndReduceOvertimeTimer = this.StartSafeCoroutine(WaitAndCheckIfOvertime(0.1f));
+			_waitAndCheckIfOvertime = this.StartSafeCoroutine(WaitAndCheckIfOvertime(0.1f));
 		}
 		else
 		{

@@ -13,48 +13,48 @@ public class MagicAbilityProgressBar : MonoBehaviour {
     public Transform LevelUpTargetPosition;
 
     private CharacterMath _characterMath;
-    private EnergyBar _unitySlider;
+    private EnergyBar _energyBar;
 
 
     private void Awake() {
         this._characterMath = new CharacterMath();
-        this._unitySlider = GetComponent<EnergyBar>();
+        this._energyBar = GetComponent<EnergyBar>();
     }
 
 
     public void SetExperienceLevel(Model_Character character) {
         var originalLevel = _characterMath.GetLevelFromExperience(character.ExperienceGained);
-        var targetLevel = 0;
-        var levelTarget = 0;
+        var abilityTier = 0;
+        var tierLevelLimit = 0;
 
         if (character.IsUnlocked) {
             if (originalLevel < 10) {
-                targetLevel = 1;
-                levelTarget = 10;
+                abilityTier = 1;
+                tierLevelLimit = 10;
             }
 
             if (originalLevel >= 10 && originalLevel < 20) {
-                targetLevel = 2;
-                levelTarget = 20;
+                abilityTier = 2;
+                tierLevelLimit = 20;
             }
 
             if (originalLevel >= 20) {
-                targetLevel = 3;
-                levelTarget = 20;
+                abilityTier = 3;
+                tierLevelLimit = 20;
             }
 
             // Fill is total experience as a percentage of the experience needed for the tier's
             // level limit.
-            var neededPointsForLevelUp = _characterMath.GetExperiencePointsFromLevel(levelTarget);
+            var neededPointsForLevelUp = _characterMath.GetExperiencePointsFromLevel(tierLevelLimit);
             var percentageOfOriginalLevel = UnityHelper.GetPercentageOfTwoNumbers(character.ExperienceGained, neededPointsForLevelUp);
 
             // Tier 3 always shows a full bar.
-            if (targetLevel == 3) {
+            if (abilityTier == 3) {
                 this.CurrentLevelText.text = "3/3";
-                _unitySlider.valueCurrent = 100;
+                _energyBar.valueCurrent = 100;
             }else {
-                this.CurrentLevelText.text = targetLevel + "/3";
-                _unitySlider.valueCurrent = percentageOfOriginalLevel;
+                this.CurrentLevelText.text = abilityTier + "/3";
+                _energyBar.valueCurrent = percentageOfOriginalLevel;
             }
                        
         }

@@ -53,7 +53,7 @@ public class ScrappyCatAbility : BaseAbilityScript
         var scrappyCatEffect = ObjectPooler.Instance.GetPooledObject("Effect_CharacterAbility_ScrappyCat");
         // The combo panel lives on the UI canvas, so its position is converted from the UI camera
         // to the main camera to place the world effect.
-        var worldPosition = UnityHelper.GetWorldPostionFromCanvas(
+        var worldPosition = UnityHelper.GetWorldPositionFromCanvas(
             UnityEngine.GameObject.FindWithTag("UICamera").GetComponent<UnityEngine.Camera>(), UnityEngine.Camera.main,
             InterfaceManager.Instance.CurrentComboPanel.transform);
         scrappyCatEffect.transform.position = worldPosition;

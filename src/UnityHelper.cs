@@ -55,7 +55,7 @@ public static class UnityHelper
     /// <summary>
     /// The world point of the main camera that lies under a UI element seen by the UI camera.
     /// </summary>
-    public static Vector3 GetWorldPostionFromCanvas(Camera uiCamera, Camera mainCamera, Transform uiTransform)
+    public static Vector3 GetWorldPositionFromCanvas(Camera uiCamera, Camera mainCamera, Transform uiTransform)
     {
         return mainCamera.ScreenToWorldPoint(uiCamera.WorldToScreenPoint(uiTransform.position));
     }

@@ -234,7 +234,7 @@ public class ProgressTests
         Assert.Equal(new[] { 1, 1, 2, 2, 3, 29, 30, 30 }, new[] { 0, 80, 81, 323, 324, 68036, 68037, 999999 }.Select(math.GetLevelFromExperience));
         Assert.Equal(new[] { 0, 0, 7, 99, 100 }, new[] { -50, 0, 100, 323, 68037 }.Select(math.GetPercentageOfCurrentLevelProgress));
         Assert.Equal(new[] { 1, 2, 2, 3, 3, 4, 5 }, new[] { 99999, 100000, 200000, 200001, 300000, 400000, 400001 }.Select(math.GetUnlockBoostIntFromScore));
-        Assert.Equal(new[] { "GOOD", "GOOD", "VERY GOOD", "GREAT", "AMAZING", "INCREDIBLE", "INCREDIBLE" }, new[] { 0, 1, 2, 3, 4, 5, 9 }.Select(math.GetUnlockBoostTypeFromScore));
+        Assert.Equal(new[] { "GOOD", "GOOD", "VERY GOOD", "GREAT", "AMAZING", "INCREDIBLE", "INCREDIBLE" }, new[] { 0, 1, 2, 3, 4, 5, 9 }.Select(math.GetUnlockBoostTextFromInt));
         Assert.Equal(150, math.GetBonusExperienceFromLevel(324));
         Assert.Equal(12, math.GetExperienceFromGameScore(12345));
 
