@@ -1,4 +1,4 @@
-// Job 10: fever mode. Points from a finger line charge the ability button; pressing it when full
+// Fever mode. Points from a finger line charge the ability button; pressing it when full
 // runs the current character's ability (each of the 14 ability classes characters use) and ends
 // fever mode. Rules: the button stays shut until charged; the ability's tier follows the
 // character's level (SetAbilityLevel: below 10 tier 1, 10 to 19 tier 2, 20 and up tier 3).

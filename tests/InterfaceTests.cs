@@ -1,5 +1,5 @@
-// Jobs 12 (options in the round), 13 (Android back key), 14 (tutorial), 22 (small behaviours)
-// and 23 (plug-in listeners); rules: tutorial steps (TryEndTutorialStep, SkipTutorialStep) and
+// The options in the round, the Android back key, the tutorial, small behaviours and the plug-in
+// listeners; rules: tutorial steps (TryEndTutorialStep, SkipTutorialStep) and
 // the confirmation window.
 using System;
 using System.Linq;

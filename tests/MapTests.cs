@@ -1,6 +1,6 @@
-// Jobs 2 (main menu Play, Facebook/Twitter), 15 (the map), 16 (character info panel), 17 (score
-// panel, new-high-score popup, rate prompt), 18 (map Play), 19 (leaderboard button), and the rule
-// that map icons are filled by UnlockOrder to ButtonOrderID.
+// The main menu's Play, Facebook and Twitter buttons, the map, the character info panel, the score
+// panel, the new-high-score popup, the rate prompt, the map's Play, the leaderboard button, and the
+// rule that map icons are filled by UnlockOrder to ButtonOrderID.
 using System;
 using System.Linq;
 using UnityEngine;

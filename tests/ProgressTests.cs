@@ -1,5 +1,5 @@
-// Jobs 9 (game over: reward, experience, scores, panels), 20 (save and load) and 21 (console
-// actions and debug keys), and the rules they rest on: CharacterMath's levels, rolls and
+// Game over (reward, experience, scores, panels), save and load, the console actions and debug
+// keys, and the rules they rest on: CharacterMath's levels, rolls and
 // level-ability bonuses, the first reward of a new player, and the save file (broken, reloaded).
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Jobs 3 to 8 and 11: the round's start, finger lines, bombs, combo, clock, overtime and the bump
+// The round's start, finger lines, bombs, combo, clock, overtime and the bump
 // button; then the rules they rest on: line colours, bomb chains, combo and overtime ends.
 using System;
 using System.Collections.Generic;

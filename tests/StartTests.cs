@@ -1,4 +1,4 @@
-// Jobs 1 and 2: the first scene loads the save and moves on; the main menu's buttons.
+// The first scene loads the save and moves on; the main menu's buttons.
 using System.Linq;
 using Xunit;
 
