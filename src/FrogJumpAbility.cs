@@ -61,7 +61,7 @@ public class FrogJumpAbility : BaseAbilityScript
 
     private void ConvertRandomBall()
     {
-        // Magic balls and bombs are excluded as candidates, and so are balls already converted to 4.
+        // Magic balls, bombs and balls already converted to type 4 are not candidates.
         _allBalls =
             GameObject.FindGameObjectsWithTag("GameBall").Where(q => q.GetComponent<GameBall>().IsInteractable(true) &&
                                                                              q.GetComponent<GameBall>().GetBallType() != BallType.Magic && q.GetComponent<GameBall>().GetBallType() != BallType.Bomb
